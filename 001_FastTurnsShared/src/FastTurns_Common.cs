@@ -106,8 +106,8 @@ namespace FastTurns.Shared
 			// rows use SubCategory, falling back to Body when it is null.
 			string GetCategory(IFastTurnBase fastTurn)
 			{
-				if (fastTurn.DataFormatLevel == FastTurnsMetaData.DataFormatLevels.Summary) return fastTurn.Category;
-				if (fastTurn.DataFormatLevel == FastTurnsMetaData.DataFormatLevels.Totals) return FastTurnCategories.Body;
+				if (fastTurn.DataFormatLevel == FastTurnFormats.Summary) return fastTurn.Category;
+				if (fastTurn.DataFormatLevel == FastTurnFormats.Totals) return FastTurnCategories.Body;
 				return fastTurn.SubCategory ?? FastTurnCategories.Body;
 			}
 			DemandScore_DealerSalesMaxContribution = settings.DemandScore_DealerSalesMaxContribution;
@@ -118,7 +118,7 @@ namespace FastTurns.Shared
 			TurnRateAdjustment_QuantityBasisTurnRate = settings.TurnRateAdjustment_QuantityBasisTurnRate;
 			TurnRateAdjustment_MaxDealerFactor = settings.TurnRateAdjustment_MaxDealerFactor;
 			TurnRateAdjustment_MinRegionFactor = settings.TurnRateAdjustment_MinRegionFactor;
-			if (fastTurn.DataFormatLevel == FastTurnsMetaData.DataFormatLevels.Summary)
+			if (fastTurn.DataFormatLevel == FastTurnFormats.Summary)
 			{
 				DemandScore_QuantityBasis = settings.DemandScore_QuantityBasis_Summary;
 				OverstockSupplyAdjustment_RegionSalesQuantityBasis = settings.SupplyAdjustment_RegionSalesQuantityBasis_Summary;
@@ -300,13 +300,13 @@ namespace FastTurns.Shared
 			ft.DealerInventoryMix = CalculateDealerInventoryMix(ft);
 
 			//These are not run when there is no dealer volume
-			if (!ft.HasAttribute(AttributeNames.ExcSpecCalc))
+			if (!ft.HasAttribute(FastTurnAttributeKeys.ExcludeFromSpecialCalculations))
 			{
 				ft.AverageTurnPercent = CalculatePercentAvgTurnRate(ft, WeightedAverages);
 				ft.OverstockPercentage = OverstockPercentage(ft);
 				ft.DemandScore = CalculateDemandScore(ft);
 				//For the Daily Ordering Report we overwrite target mix so no need for TurnRate or Supply adjustments
-				if (ft.HasAttribute(AttributeNames.Foreground, AttributeValues.ForegroundValues.COMBINED_CUR))
+				if (ft.HasAttribute(FastTurnAttributeKeys.Foreground, FastTurnAttributeKeys.Combined_Cur))
 				{
 					ft.TargetMix = Math.Max(0, ft.DemandScore);
 				}
