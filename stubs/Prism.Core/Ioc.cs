@@ -24,6 +24,12 @@ public interface IContainerExtension : IContainerProvider, IContainerRegistry
     object Resolve(Type type, string name);
 }
 
+/// <summary>Tells which type is registered under a name (the view of a navigation name).</summary>
+public interface IContainerInfo
+{
+    Type GetRegistrationType(string key);
+}
+
 public static class ContainerLocator
 {
     public static IContainerExtension Current { get; private set; }

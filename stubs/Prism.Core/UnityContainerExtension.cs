@@ -6,7 +6,7 @@ using Unity.Lifetime;
 
 namespace Prism.Unity;
 
-public class UnityContainerExtension : IContainerExtension
+public class UnityContainerExtension : IContainerExtension, IContainerInfo
 {
     public UnityContainerExtension() : this(new UnityContainer()) { }
 
@@ -60,6 +60,9 @@ public class UnityContainerExtension : IContainerExtension
         Instance.RegisterType(typeof(object), view, name);
         return this;
     }
+
+    public Type GetRegistrationType(string key) =>
+        Instance.Registrations.FirstOrDefault(r => r.Name == key && r.RegisteredType == typeof(object))?.MappedToType;
 
     public bool IsRegistered(Type type) => Instance.IsRegistered(type);
 
