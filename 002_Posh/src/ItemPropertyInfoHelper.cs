@@ -6,7 +6,7 @@ using System.Reflection;
 
 public static class ItemPropertyInfoHelper
 {
-    public static ItemPropertyInfo[] GetAllItemPropertyInfos(Type type)
+    public static ItemPropertyInfo[] GetAllItemPropertyInfos(this Type type)
     {
         if (type == null) {
             throw new ArgumentNullException(nameof(type));

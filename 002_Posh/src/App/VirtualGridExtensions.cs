@@ -11,7 +11,7 @@ namespace Posh.App;
 
 public static class VirtualGridExtensions {
     public static (int rowIndex, int columnIndex)
-        GetRowColumnFromMousePosition(this RadVirtualGrid grid, MouseButtonEventArgs e) {
+        GetRowColumnFromMousePosition(this RadVirtualGrid grid, MouseEventArgs e) {
         var source = e.OriginalSource as CanvasInputBorder;
         int columnIndex = grid.GetColumnIndexAtMousePosition(source);
         int rowIndex = grid.GetRowIndexAtMousePosition(source);

@@ -7,7 +7,6 @@ using System.Dynamic;
 using System.Collections;
 
 using Prism.Commands;
-using Prism.Events;
 using Prism.Navigation;
 using Prism.Regions;
 using Prism.Services.Dialogs;

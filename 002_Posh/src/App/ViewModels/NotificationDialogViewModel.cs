@@ -14,7 +14,6 @@ using Posh.Shared;
 using Precision.Common;
 using Precision.Common.Slack;
 using Prism.Commands;
-using Prism.Events;
 using Prism.Services.Dialogs;
 using Serilog;
 

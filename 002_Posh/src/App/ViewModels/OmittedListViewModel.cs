@@ -2,7 +2,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Windows;
 
-using Prism.Events;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Regions;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 
-using Prism.Events;
 using Prism.Navigation;
 
 using CommunityToolkit.Mvvm.Messaging;

@@ -26,7 +26,6 @@ using System.Diagnostics;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.GridView.Settings;
 using Telerik.Windows.Data;
 using static Precision.Common.Extensions;
 

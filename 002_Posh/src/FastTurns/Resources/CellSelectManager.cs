@@ -216,6 +216,28 @@ namespace Posh.FastTurns.Resources
 
 	public static class SelectCells_Extensions
 	{
+		/// <summary>
+		/// The cell under the mouse; its row or column is -1 when the mouse is not over a data cell.
+		/// </summary>
+		public static VirtualGridCellInfo FindCellOverMouse(this RadVirtualGrid grid, MouseEventArgs e)
+		{
+			var (rowIndex, columnIndex) = App.VirtualGridExtensions.GetRowColumnFromMousePosition(grid, e);
+			return new VirtualGridCellInfo(rowIndex, columnIndex, grid);
+		}
+
+		public static bool HasRowAndColumn(this VirtualGridCellInfo? cell)
+		{
+			return cell is not null && cell.RowIndex > -1 && cell.ColumnIndex > -1;
+		}
+
+		/// <summary>
+		/// Same row and column; two nulls count as the same.
+		/// </summary>
+		public static bool IsSame(this VirtualGridCellInfo? cell, VirtualGridCellInfo? other)
+		{
+			return cell?.RowIndex == other?.RowIndex && cell?.ColumnIndex == other?.ColumnIndex;
+		}
+
 		public static CellRegion CreateRegion(this VirtualGridCellInfo firstCell, VirtualGridCellInfo secondCell)
 		{
 			var left = Math.Min(firstCell.ColumnIndex, secondCell.ColumnIndex);
