@@ -7,8 +7,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 using Newtonsoft.Json;
 
-using Posh.FastTurns;
-
 using Precision.Common;
 
 using Serilog;
@@ -55,6 +53,11 @@ public partial class AppSettings : ObservableObject
 
 	public string PrecisionUrl { get; set; } = "https://belvovex.io/wbdo-v2/";
 
+	/// <summary>
+	/// Host and port of the remote database, "host,port": the local end of the tunnel to it.
+	/// </summary>
+	public string RemoteDataSource { get; set; } = "127.0.0.1,3413";
+
 	public int[] PreferredDealerIDs { get; set; } = Array.Empty<int>();
 	public string[] PreferredVehicles { get; set; } = Array.Empty<string>();
 
@@ -77,7 +80,7 @@ public partial class AppSettings : ObservableObject
 	public Dictionary<string, string> ViewPanes { get; set; } = new();
 
 	[JsonProperty]
-	public FastTurnInputSettings? FastTurnInputs { set; get; } = null;
+	public global::FastTurns.Shared.FastTurnInputSettings? FastTurnInputs { set; get; } = null;
 
 	public static string LogFile
 		=> Path.Combine(ApplicationDataDirectory, "logs", "Posh.txt");
@@ -118,6 +121,7 @@ public partial class AppSettings : ObservableObject
 		try
 		{
 			string fileContent = JsonConvert.SerializeObject(this, Formatting.Indented);
+			Directory.CreateDirectory(ApplicationDataDirectory);
 			File.WriteAllText(SettingsFilePath, fileContent);
 		}
 		catch (Exception e)
@@ -132,6 +136,23 @@ public partial class AppSettings : ObservableObject
 	public static void CreateSettingsFileIfMissing()
 	{
 		if (!File.Exists(SettingsFilePath)) Default.Save();
+	}
+
+	/// <summary>
+	/// Reads the settings file into Default. Without a file Default stays as it is; a file that
+	/// cannot be read is logged and leaves it too.
+	/// </summary>
+	public static void Load()
+	{
+		try
+		{
+			if (File.Exists(SettingsFilePath))
+				Default = JsonConvert.DeserializeObject<AppSettings>(File.ReadAllText(SettingsFilePath)) ?? Default;
+		}
+		catch (Exception e)
+		{
+			Log.Error(e, "Failed to load Settings File");
+		}
 	}
 
 	public static FileVersionInfo GetAppVersion()

@@ -1,3 +1,4 @@
+using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using Posh.Core;
 
@@ -19,7 +20,7 @@ namespace Posh.Data
         {
             _localDbOptions             = GetLocalDbContextOptions();
             _remoteDbOptions            = new DbContextOptionsBuilder<PoshDbContext>()
-                                         .UseSqlServer(REMOTE_CONNECTION_STRING)
+                                         .UseSqlServer(new SqlConnectionStringBuilder(REMOTE_CONNECTION_STRING) { DataSource = AppSettings.Default.RemoteDataSource }.ConnectionString)
                                          .EnableSensitiveDataLogging()
                                          .Options;
         }

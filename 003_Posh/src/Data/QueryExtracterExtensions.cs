@@ -49,7 +49,7 @@ namespace Posh.Data
                 {
                     // Dealer id matches the property name case-insensitively; a value that does
                     // not parse leaves dealerId at zero.
-                    if (expressionData.PropertyName.Equals(nameof(Dealer.DealerID),
+                    if (expressionData.PropertyName.Equals(nameof(SimpleDealer.DealerID),
                         StringComparison.OrdinalIgnoreCase))
                         int.TryParse(expressionData.Value, out dealerId);
                     else if (propertyNameVehicleNames.Contains(expressionData.PropertyName,

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
-using Posh.Data.ModelExtenders;
 using Serilog;
 
 namespace Posh.Data;

@@ -8,6 +8,37 @@ using System.Linq;
 namespace Posh.Data
 {
     /// <summary>
+    /// A dealer's vehicle line as the program passes it around; DealerVehicle is the stored one.
+    /// </summary>
+    public interface IDealerVehicle
+    {
+        bool IsDefault { get; }
+        bool IsOTD { get; }
+        int DealerID { get; }
+        int Year { get; }
+        bool IsCanadianStore { get; }
+        bool HasEntity { get; }
+        bool IsIR { get; }
+        string VehicleKey { get; }
+        string VehicleName { get; }
+        string DealerName { get; }
+        string DealerCode { get; }
+        string Country { get; }
+        string RegionCode { get; }
+        string ModelLineId { get; }
+        string DivisionCode { get; }
+        SpecialtyConfig[] SpecialtyConfigurations { get; set; }
+        SpecialtyConfig SelectedSpecialty { get; set; }
+        bool IsSame(IDealerVehicle vehicle);
+        void AddSpecialtyConfigurations(SpecialtyConfig[] configs);
+    }
+
+    public static class DealerVehicleExtensions
+    {
+        public static bool IsNullOrDefault(this IDealerVehicle? vehicle) => vehicle is null || vehicle.IsDefault;
+    }
+
+    /// <summary>
     /// A dealer's vehicle line, with its country flags and specialty options.
     /// </summary>
     public class DealerVehicle : IDealerVehicle
@@ -105,6 +136,9 @@ namespace Posh.Data
         [System.ComponentModel.DataAnnotations.Schema.NotMapped]
 
         public bool IsDefault { get; set; } = false;
+
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+        public bool IsSelected { get; set; }
         /// <summary>
         /// The default gives the bare VehicleName; others give "Vehicle|Specialty", which
         /// TrimAfterPipe turns back into "Vehicle".
