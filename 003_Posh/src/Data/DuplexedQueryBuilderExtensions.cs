@@ -63,6 +63,8 @@ namespace Posh.Data
                 // Locally cached rows matching the query are removed before the remote fetch, so
                 // rows gone from the remote do not stay in the cache. Remote failure after this
                 // leaves the cache empty for this query.
+                if (results.Length == 0)
+                    results = await query.ToArrayAsync(cancellationToken);
                 if (results.Length > 0)
                 {
                     // bulkdelete is  much quicker than saving 

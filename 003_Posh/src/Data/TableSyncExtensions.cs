@@ -36,7 +36,7 @@ namespace Posh.Data
             if (!localDb.Database.IsSqlite()) throw new NotLocalDbException();
             var (vehicleName, dealerId) = query.ExtractInfoFromQuery();
             var tableName = localDb.GetTableName<TEntity>();
-            return new TableSync();
+            return ((LocalDb)localDb).GetCachedTableSync(tableName, dealerId, vehicleName);
 
         }
         public static TableSync GetCachedTableSync(this LocalDb localDb, string tableName, int? dealerId, string vehicleName)

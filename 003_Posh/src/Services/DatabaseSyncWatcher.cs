@@ -30,8 +30,20 @@ public sealed class DatabaseSyncWatcher : ITableSyncService, IDisposable
         timer.Change(-1, -1);
     }
 
+    /// <summary>
+    /// A failure is logged here: thrown out of the timer's callback it would end the program.
+    /// </summary>
     private void CheckForTableUpdates(object? state)
-        => CheckForTableUpdates().Wait();
+    {
+        try
+        {
+            CheckForTableUpdates().Wait();
+        }
+        catch (Exception e)
+        {
+            log.Error(e, "Failed to synchronize the table cache");
+        }
+    }
 
     public async Task CheckForTableUpdates()
     {

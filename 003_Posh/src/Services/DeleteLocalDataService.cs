@@ -182,10 +182,9 @@ public class DeleteLocalDataService
             }
             else if (r.TableName == "VIN_Detail")
             {
-                // Only entries with a DealerId count; when none have one the clause becomes
-                // "DealerID IN ()".
+                // Only entries with a DealerId count; when none has one, every dealer's rows go.
                 whereClause = r.SyncDetails.Where(x => x.DealerId != null).Select(x => x.DealerId.ToString()).StringJoin(",");
-                DeleteEntityData(localDb, "DealerID IN (" + whereClause + ")", typeof(VINDetailRecord), typeof(VINDetailStatus), typeof(VinLotSummary));
+                DeleteEntityData(localDb, whereClause.IsNullOrEmpty() ? null : "DealerID IN (" + whereClause + ")", typeof(VINDetailRecord), typeof(VINDetailStatus), typeof(VinLotSummary));
             }
             else
             {
