@@ -68,6 +68,19 @@ public class LocalDatabaseTests
     }
 
     [Fact]
+    public async Task Remote_rows_with_empty_columns_are_cached_too()
+    {
+        using var dbs = new SqliteDatabases();
+        dbs.AddToRemote(new SpecialtyConfig { VehicleName = "F-150", SpecialtyName = "Police", Category = "Body", CategoryCodesString = null });
+
+        using (var db = dbs.GetLocalContext())
+            await db.GetSpecialtyConfigsAsync();
+
+        using (var db = dbs.GetLocalContext())
+            Assert.Equal(1, await db.Database.SqlQueryRaw<int>("SELECT COUNT(*) AS Value FROM Vehicle_Specialty").SingleAsync());
+    }
+
+    [Fact]
     public async Task The_sync_clears_what_the_remote_changed_and_takes_its_Table_Sync_and_a_run_without_change_does_nothing()
     {
         using var dbs = new SqliteDatabases();
