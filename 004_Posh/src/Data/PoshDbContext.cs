@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.EntityFrameworkCore.Metadata.Conventions;
 using Newtonsoft.Json;
 using Serilog;
 
@@ -61,13 +60,6 @@ public class PoshDbContext : DbContext
         : base(options)
     { }
 
-
-    /// <summary>
-    /// A column is required only when it is a key or marked [Required]: the server's views hold
-    /// nulls in the others (e.g. SpecialtyConfig.CategoryCodes), which the cache must take.
-    /// </summary>
-    protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)
-        => configurationBuilder.Conventions.Remove(typeof(NonNullableReferencePropertyConvention));
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
