@@ -1,19 +1,38 @@
 namespace Posh
 {
     /// <summary>
-    /// The numeric values are explicit, so anything that stores them depends on them staying the
-    /// same.
+    /// Flags: Removed carries the Deleted bit, so HasFlag(Deleted) also holds for removed entries.
+    /// None, NoState and Undefined are the empty state; Default counts as Added.
     /// </summary>
+    [Flags]
     public enum EntryState
     {
-        Added = 0,
-        Deleted = 1,
-        Modified = 2,
-        Unchanged = 3,
-        NotSet = 4
+        Added = 1,
+        Deleted = 2,
+        Modified = 4,
+        Unchanged = 8,
+        NotSet = 16,
+        None = 0,
+        Undefined = None,
+        NoState = None,
+        Default = Added,
+        Removed = Deleted | 32,
+        Updated = 64,
+        Applied = 128,
+        Created = 256,
+        InUse = 512,
+        Invalid = 1024,
+        ReadOnly = 2048,
+        Required = 4096,
+        Submitted = 8192,
+        Valid = 16384,
+        MANUAL = 32768,
+        All = 65536
     }
     /// <summary>
-    /// The values are explicit and not in severity order: Error is 1 while Success is 99.
+    /// The values are explicit and not in severity order: Error is 1 while Success is 99. The
+    /// upper-case names and Valid, Warning, AutoApply, Initial are the names other parts use for
+    /// the same states.
     /// </summary>
     public enum ValidationStates
     {
@@ -25,7 +44,25 @@ namespace Posh
         Audit_Not_In_Analyst = 3,
         Add = 11,
         Remove = 12,
-        None = 0
+        None = 0,
+        Initial = None,
+        Valid = Success,
+        RULE_SUCCESS = Success,
+        Warning = Warn,
+        COMPLIANCE_WARN = Warn,
+        RULE_ERROR = Error,
+        COMPLIANCE_ERROR = Error,
+        EXTERNAL_RESPONSE = Info,
+        AutoApply = Add,
+        PROPOSED_ADD = Add,
+        PROPOSED_REMOVE = Remove,
+        ORDER_ONLY = Audit_Not_In_Wbdo,
+        OnlyInWbdo = Audit_Not_In_Analyst,
+        Missing = 4,
+        PENDING = 5,
+        ORDER_DATA_MISMATCH = 6,
+        AutoApplyFailed = 13,
+        Compliant = 97
     }
 
     /// <summary>
@@ -37,6 +74,10 @@ namespace Posh
         Rule = 1,
         Audit = 2,
         Default = 3,
-        FastTurn = 4
+        FastTurn = 4,
+        CleanOrder = 5,
+        NoticedOnly = 6,
+        Operator = 7,
+        UI = 8
     }
 }

@@ -35,12 +35,12 @@ public struct EntryValue : IEntryKey, IEquatable<IEntryKey>
 	/// </summary>
 	public static EntryValue Noop = new() { ChangeState = EntryState.Undefined };
 
-	public EntryValue(string propertyName, string value, EntryState changeState)
+	public EntryValue(string propertyName, string value, EntryState changeState = EntryState.Undefined)
 		: this(propertyName, propertyName, value, changeState)
 	{
 	}
 
-	public EntryValue(string propertyName, string uniqueId, string value, EntryState changeState)
+	public EntryValue(string propertyName, string uniqueId, string value, EntryState changeState = EntryState.Undefined)
 	{
 		PropertyName = propertyName;
 		UniqueId = uniqueId;

@@ -6,7 +6,7 @@ namespace Posh.Data
     /// A column of a vehicle's order form that gathers a set of option codes, in the standard set
     /// or the dealer's own set.
     /// </summary>
-    public class PofAnchorColumn
+    public class PofAnchorColumn : IPofAnchorColumn
     {
         public int ID { get; set; }
         public bool IsStandard { get; set; }
