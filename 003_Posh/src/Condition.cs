@@ -59,4 +59,7 @@ public readonly struct Condition
 	/// </summary>
 	public bool IsMet(IEntryCollection entries)
 		=> TestDelegate(entries, allCodes, MustFindValue, out var _);
+
+	public bool IsMet(IEntryCollection entries, out IEntry entry)
+		=> TestDelegate(entries, allCodes, MustFindValue, out entry);
 }

@@ -93,11 +93,10 @@ public class EntryKeyFinder : IEntryKeyFinder
         }
 
         // ToDictionary throws if two selected columns share an option code; keys compare
-        // case-insensitively only if the comparer is passed here, so the constructor's
-        // OrdinalIgnoreCase comparer is lost once this runs.
+        // case-insensitively, as in the field initializer.
         this.optionValueLookup = colsForLookupTable
                                     .SelectMany(o => o.OptionCodes, (o, v) => new { value = v, uniqueId = o.UniqueId })
-                                    .ToDictionary(x => x.value, y => y.uniqueId);
+                                    .ToDictionary(x => x.value, y => y.uniqueId, StringComparer.OrdinalIgnoreCase);
     }
 
 }

@@ -1,5 +1,4 @@
 using Posh.Core;
-using Posh.Core.Base;
 using Posh.Core.Entities;
 using Posh.Data;
 using Posh.Orders;

@@ -80,4 +80,21 @@ namespace Posh
         Operator = 7,
         UI = 8
     }
+
+    /// <summary>
+    /// Where orders are loaded from. Analyst, Wbdo and Ev are the other version's names.
+    /// </summary>
+    [Flags]
+    public enum OrderSources
+    {
+        None = 0,
+        AnalystOrders = 1,
+        WbdoOrders = 2,
+        EV = 4,
+        LocalDb = 8,
+        Pending = 16,
+        Analyst = AnalystOrders,
+        Wbdo = WbdoOrders,
+        Ev = EV
+    }
 }

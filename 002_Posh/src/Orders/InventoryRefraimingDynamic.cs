@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Security.Cryptography;
-using Feature = Posh.Orders.PofOrderRow.FeatureCollection.Feature;
 
 namespace Posh.Orders
 {

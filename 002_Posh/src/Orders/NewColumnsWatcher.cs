@@ -8,8 +8,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Threading;
-using Feature = Posh.Orders.PofOrderRow.FeatureCollection.Feature;
-using FeatureEventHandler = Posh.Orders.PofOrderRow.FeatureCollection.FeatureEventHandler;
 
 namespace Posh.Orders
 {
@@ -93,7 +91,7 @@ namespace Posh.Orders
         {
             // Only reacts when the sender is a Feature whose PropertyName equals "Options"; other
             // property changes are ignored.
-            if(sender is Feature feature && feature.PropertyName == nameof(PofOrderRow.FeatureCollection.Options))
+            if(sender is Feature feature && feature.PropertyName == nameof(FeaturesCollection.Options))
             {
                 AddValues(new[] { feature});
             }
@@ -159,12 +157,5 @@ namespace Posh.Orders
             ordersCollection.CollectionChanging -= PofOrders_CollectionChanging;
         }
         #endregion Public methods
-    }
-
-    public interface INewColumnsWatcher
-    {
-        void Options_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e);
-        void InvokeOnCompletion();
-        void Clear();
     }
 }

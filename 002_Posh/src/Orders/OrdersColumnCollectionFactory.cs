@@ -1,7 +1,5 @@
 using Posh.Data;
 using System.Windows;
-using Feature = Posh.Orders.PofOrderRow.FeatureCollection.Feature;
-using FeatureEventHandler = Posh.Orders.PofOrderRow.FeatureCollection.FeatureEventHandler;
 
 namespace Posh.Orders
 {

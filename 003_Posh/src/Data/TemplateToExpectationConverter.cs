@@ -10,7 +10,7 @@ namespace Posh.Data;
 /// Builds one auto-add expectation per template, plus a second auto-remove expectation when the
 /// template names a body.
 /// </summary>
-public class TemplateToExpectationConverter
+public class TemplateToExpectationConverter : IEntityEvaluationConverter<PofOrderTemplate>
 {
 	private readonly IEntryKeyFinder _finder;
 

@@ -20,7 +20,7 @@ public class NotifyVinOrdersChangedMessage
         WeakReferenceMessenger.Default.Send(m);
     }
 
-    public static void Send(IReadOnlyList<EntryValueCollection> orders, EntryState state)
+    public static void Send(IReadOnlyList<EntryValueCollection> orders, EntryState state = EntryState.Modified)
     {
         var m = new NotifyVinOrdersChangedMessage
         {

@@ -37,10 +37,9 @@ namespace Posh.Orders
 
         public void Load(IPofAnchorColumn[] columns, IDealerVehicle vehicle, bool usingStandardSet)
         {
-            // Only anchors of the requested set are kept. Each kept anchor's Index is raised by 50
-            // on the shared object, so loading the same array again shifts it another 50.
+            // Only anchors of the requested set are kept; their columns stand 50 after the anchor's
+            // Index (AppendCollection), which leaves the anchors themselves unchanged.
             anchorColumnLookup = columns.Where(x => x.IsStandard == usingStandardSet)
-                                        .ForEach(x => x.Index += 50)
                                         .Select(x => new { key = x.UniqueId, value = x })
                                         .ToDictionary(x => x.key, y => y.value);
         }
@@ -76,7 +75,7 @@ namespace Posh.Orders
                     // Ids without an anchor become generic "Options" columns at Index 300, reading
                     // their value from the Options entry with the same id.
                     if (anchorColumnLookup.TryGetValue(uId, out var col))
-                        c = new ColumnDetail(col);
+                        c = new ColumnDetail(col) { Index = col.Index + 50 };
                     else
                         c = new ColumnDetail(uId, uId, "Options")
                         {

@@ -6,7 +6,7 @@ namespace Posh.Data
     /// A dealer's order rule for a vehicle: orders that meet RunCondition must meet Criteria, or
     /// show a warning or an error.
     /// </summary>
-    public class Rule
+    public class Rule : IRule
     {
         public int RulesRuleID { get; set; }
         public int DealerID { get; set; }

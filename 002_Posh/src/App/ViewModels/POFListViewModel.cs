@@ -314,7 +314,7 @@ namespace Posh.App.ViewModels
 			var fastTurns = WeakReferenceMessenger.Default.Send(new RequestFastTurnsForPeriod(vehicle)).FirstOrDefault();
 			var builder = new SuggestionBuilderFactory(vehicle, fastTurns, _cache.EntityProcessor
 				, _facade.RuleExpectations);
-			builder.CreateSuggestions(columns, rows);
+			builder.CreateSuggestionsAndUpdatePofOrder(columns, rows);
 			foreach (var row in rows)
 			{
 				_cache.EntityEvaluator.EvaluateOrders(row.Features);

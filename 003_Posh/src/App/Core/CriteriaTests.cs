@@ -8,6 +8,11 @@ using Precision.Common;
 
 namespace Posh.App.Core;
 
+/// <summary>
+/// A test of an order's entries against a comma list of codes; entry is the entry it looked at.
+/// </summary>
+public delegate bool TestDelegate(IEntryCollection entries, string code, bool mustFindValue, out IEntry entry);
+
 public static class CriteriaTests
 {
     /// <summary>
