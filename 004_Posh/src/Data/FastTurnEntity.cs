@@ -64,5 +64,6 @@ namespace Posh.Data
         public decimal TurnRateAdjustment { get; set; }
         public string? CustomRowColor { get; set; }
         public string? CustomSort { get; set; }
+        public Attributes? Attributes { get; set; }
     }
 }

@@ -136,6 +136,7 @@ public class PoshDbContext : DbContext
                 // A single hash column is the key, so two rows with the same HashKey are treated
                 // as one tracked entity.
                 entity.HasKey(x => x.HashKey);
+                entity.Property(x => x.Attributes).HasConversion(x => x!.ToString(), x => new Attributes(x));
             });
         modelBuilder.Entity<FastTurnCalculatorOptionPriority>(entity =>
         {
