@@ -661,9 +661,9 @@ namespace FastTurns.Shared
 
 			if (SumOfRegionSalesTotal < Inputs.OverstockSupplyAdjustment_RegionSalesQuantityBasis)
 			{
-				// The scaling here uses the item's own region sales over the basis, while the
-				// check above uses the group total.
-				tempAdjustment = tempAdjustment * (decimal)ft.RegionSalesTotal / Inputs.OverstockSupplyAdjustment_RegionSalesQuantityBasis;
+				// Below the region basis the adjustment is scaled by group region sales, as the
+				// turn rate adjustment is.
+				tempAdjustment = tempAdjustment * SumOfRegionSalesTotal / Inputs.OverstockSupplyAdjustment_RegionSalesQuantityBasis;
 			}
 
 			return tempAdjustment * Inputs.OverstockSupplyAdjustment_ScalingFactor;

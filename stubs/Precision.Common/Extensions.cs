@@ -10,6 +10,8 @@ public static class Extensions
 
     public static bool IsNotNullOrEmpty(this string? value) => !string.IsNullOrEmpty(value);
 
+    public static bool IsNullOrWhiteSpace(this string? value) => string.IsNullOrWhiteSpace(value);
+
     public static bool IsNullOrEmpty<T>(this IEnumerable<T>? values) => values == null || !values.Any();
 
     /// <summary>Runs the action on every item at once and returns the items.</summary>

@@ -7,6 +7,8 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 using Newtonsoft.Json;
 
+using Posh.FastTurns;
+
 using Precision.Common;
 
 using Serilog;
@@ -80,7 +82,7 @@ public partial class AppSettings : ObservableObject
 	public Dictionary<string, string> ViewPanes { get; set; } = new();
 
 	[JsonProperty]
-	public global::FastTurns.Shared.FastTurnInputSettings? FastTurnInputs { set; get; } = null;
+	public InputsCollection? FastTurnInputs { set; get; } = null;
 
 	public static string LogFile
 		=> Path.Combine(ApplicationDataDirectory, "logs", "Posh.txt");

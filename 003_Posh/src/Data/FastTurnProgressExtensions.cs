@@ -34,10 +34,11 @@ public static class FastTurnProgressExtensions
 				if (progress.PreReportInfo.IsNotNullOrEmpty())
 				{
 					var pre = JsonConvert.DeserializeObject<ReportDetails>(progress.PreReportInfo) ?? new ReportDetails();
-					// A stale previous report takes precedence over the current one.
+					var curDate = info?.ReportDateString;
+					// A stale previous report takes precedence over the current one; the dates of
+					// both are shown.
 					if (pre.IsOutOfDate || info == null) info = pre;
-					// This overwrites any "Cur:" text set above instead of appending to it.
-					info.ReportDateString = "\r\nPre: " + pre.ReportDateString;
+					info.ReportDateString = curDate + "\r\nPre: " + pre.ReportDateString;
 				}
 			}
 		}

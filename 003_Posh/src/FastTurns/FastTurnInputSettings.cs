@@ -1,9 +1,10 @@
+using FastTurns.Shared;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Posh.FastTurns
+namespace Posh.FastTurns.Legacy
 {
     /// <summary>
     /// Holds the tunable factors for the fast turn calculation. One shared instance lives in
@@ -117,7 +118,7 @@ namespace Posh.FastTurns
         {
             // Only the Options subcategory uses the priority blocks. Every other row falls through
             // to the level and category constructor.
-            if ( fastTurn.SubCategory == Data.FastTurnCalculationCategories.Options )
+            if ( fastTurn.SubCategory == FastTurnCategories.Options )
             {
 
                 // Medium is checked before High, so a code listed in both gets the medium

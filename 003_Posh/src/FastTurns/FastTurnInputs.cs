@@ -1,6 +1,7 @@
+using FastTurns.Shared;
 using System;
 
-namespace Posh.FastTurns
+namespace Posh.FastTurns.Legacy
 {
     /// <summary>
     /// Set of calculator inputs for one fast turn, copied by value. Built from the static
@@ -123,7 +124,7 @@ namespace Posh.FastTurns
             }
 
             // Each of these input values are changed across these planning levels: (Totals | Summary | Detail )
-            if (fastTurn.DataFormatLevel == Data.FastTurnDataSetLevels.Summary)
+            if (fastTurn.DataFormatLevel == FastTurnFormats.Summary)
             {
                 // Summary rows take their own quantity bases, and every other level takes the
                 // Detail ones.
@@ -143,7 +144,7 @@ namespace Posh.FastTurns
                 TurnRateAdjustment_RegionSalesQuantityBasis = is_.TurnRateAdjustment_RegionSalesQuantityBasis_Detail;
 
                 // This is a special sub-calculation where initial quantity basis is different for this calculation.
-                if (fastTurn.SubCategory == Data.FastTurnCalculationCategories.Paint)
+                if (fastTurn.SubCategory == FastTurnCategories.Paint)
                 {
                     // Paint overrides only the demand score basis. The region sales bases stay on
                     // the Detail values.
@@ -158,32 +159,32 @@ namespace Posh.FastTurns
             var category = ix(fastTurn);
             switch (category)
             {
-                case Data.FastTurnCalculationCategories.Body:
+                case FastTurnCategories.Body:
                     OverstockSupplyAdjustment_ScalingFactor = is_.SupplyAdjustment_ScalingFactor_Body;
                     TurnRateAdjustment_ScalingFactor = is_.TurnRateAdjustment_ScalingFactor_Body;
                     break;
 
-                case Data.FastTurnCalculationCategories.Powertrain:
+                case FastTurnCategories.Powertrain:
                 // Summary rows whose Category is Entity share the Powertrain scaling factors.
-                case Data.FastTurnCalculationCategories.Entity: // Totals | Summary => category:=SubCategory.Entity
+                case FastTurnCategories.Entity: // Totals | Summary => category:=SubCategory.Entity
                     OverstockSupplyAdjustment_ScalingFactor = is_.SupplyAdjustment_ScalingFactor_Powertrain;
                     TurnRateAdjustment_ScalingFactor = is_.TurnRateAdjustment_ScalingFactor_Powertrain;
                     break;
 
-                case Data.FastTurnCalculationCategories.Paint:
+                case FastTurnCategories.Paint:
                     OverstockSupplyAdjustment_ScalingFactor = is_.SupplyAdjustment_ScalingFactor_Paint;
                     TurnRateAdjustment_ScalingFactor = is_.TurnRateAdjustment_ScalingFactor_Paint;
                     break;
 
 
                 // Pep and BodyPep share one pair of scaling factors.
-                case Data.FastTurnCalculationCategories.Pep:
-                case Data.FastTurnCalculationCategories.BodyPep:
+                case FastTurnCategories.Pep:
+                case FastTurnCategories.BodyPep:
                     OverstockSupplyAdjustment_ScalingFactor = is_.SupplyAdjustment_ScalingFactor_Pep;
                     TurnRateAdjustment_ScalingFactor = is_.TurnRateAdjustment_ScalingFactor_Pep;
                     break;
 
-                case Data.FastTurnCalculationCategories.Trim:
+                case FastTurnCategories.Trim:
                     OverstockSupplyAdjustment_ScalingFactor = is_.SupplyAdjustment_ScalingFactor_Trim;
                     TurnRateAdjustment_ScalingFactor = is_.TurnRateAdjustment_ScalingFactor_Trim;
                     break;
@@ -245,11 +246,11 @@ namespace Posh.FastTurns
         /// </summary>
         internal static string ix(Posh.Data.IFastTurn fastTurn)
         {
-            if (fastTurn.DataFormatLevel == Data.FastTurnDataSetLevels.Summary)
+            if (fastTurn.DataFormatLevel == FastTurnFormats.Summary)
                 return fastTurn.Category;
 
-            if (fastTurn.DataFormatLevel == Data.FastTurnDataSetLevels.Totals)
-                return Data.FastTurnCalculationCategories.Body;
+            if (fastTurn.DataFormatLevel == FastTurnFormats.Totals)
+                return FastTurnCategories.Body;
 
             return fastTurn.SubCategory ?? String.Empty;
         }

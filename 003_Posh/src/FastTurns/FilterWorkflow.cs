@@ -56,8 +56,8 @@ public class FilterWorkflow : IFilterCodeMessage
 
     public FilterWorkflow(IEnumerable<WorkflowStep> steps, WorkflowChangedAction action)
     {
-        var filterMessageAction = action == WorkflowChangedAction.Added ? FilterMessageActions.FilterTo : FilterMessageActions.RemoveFromFilter;
-        // Summary steps never become filters; any action other than Added maps to
+        var filterMessageAction = action == WorkflowChangedAction.Add ? FilterMessageActions.FilterTo : FilterMessageActions.RemoveFromFilter;
+        // Summary steps never become filters; any action other than Add maps to
         // RemoveFromFilter.
         filters = steps.Where(x => x.CategoryName != "Summary").Select(x => new FilterWorkflowStep(x, filterMessageAction)).ToArray();
 

@@ -1,3 +1,4 @@
+using FastTurns.Shared;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,7 +52,7 @@ namespace Posh.FastTurns
             decimal result = 0m;
             // Example for Fx_1_DS: a dealer mix of 0.20 and a market mix of 0.10 give 0.6*20 +
             // 0.4*10 = 16, which is returned as 0.16.
-            int quantityBasisQty = ft.DataFormatLevel == Data.FastTurnDataSetLevels.Summary ? 100 : 40;   // summary : detail or subcalc.
+            int quantityBasisQty = ft.DataFormatLevel == FastTurnFormats.Summary ? 100 : 40;   // summary : detail or subcalc.
             decimal marketAreaSalesMix = (ft.MarketAreaSalesMix * 100m);
             decimal regionSalesMix = (ft.RegionSalesMix * 100m);
             decimal dealerSalesMix = (ft.DealerSalesMix * 100m);

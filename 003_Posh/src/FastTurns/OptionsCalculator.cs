@@ -10,7 +10,7 @@ namespace Posh.FastTurns
     /// Calculates options under one summary entry, taking its totals from that parent instead of
     /// summing the child rows.
     /// </summary>
-    class OptionsCalculator : FastTurnCalculator, Posh.Data.IFastTurnCalculation
+    class OptionsCalculator : FastTurnCalculator, IFastTurnCalculation
     {
         readonly Data.IFastTurn ftParent;
 
@@ -67,11 +67,11 @@ namespace Posh.FastTurns
             PerformCalculations();
         }
 
-       public override decimal CalculatePercentAvgTurnRate( Data.IFastTurn ft, WeightedAverages wAvg )
+       public override decimal CalculatePercentAvgTurnRate( Data.IFastTurn ft, global::FastTurns.Shared.WeightedAverages wAvg )
         {
             // Turn rate is measured against the parent's own average days on lot. The weighted
             // averages passed in are ignored.
-            var wAvgParent = new WeightedAverages
+            var wAvgParent = new global::FastTurns.Shared.WeightedAverages
             {
                 DealerSalesDOL = ftParent.DealerSalesAvgDOL,
                 MarketSalesDOL = ftParent.MarketAreaSalesAvgDOL,

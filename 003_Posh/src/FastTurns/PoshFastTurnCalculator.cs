@@ -15,6 +15,11 @@ namespace Posh.FastTurns
             CalculationsCompleted?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// The inputs come from the inputs the user edits, for the level and priority of the row.
+        /// </summary>
+        public override void SetInputs(IFastTurn fastTurn) => Inputs = InputsCollection.GetInputs(fastTurn);
+
         public void RecalculateUsing(IFastTurn[] fastTurns)
         {
             // Detach the rows of the previous active set before the new set is attached. Only rows
@@ -28,6 +33,7 @@ namespace Posh.FastTurns
                 fastTurns = OriginalFastTurns;
 
             ActiveFastTurns = fastTurns;
+            SetInputs(ActiveFastTurns[0]);
 
             UpdateTotalsAndCalculate();
 

@@ -49,8 +49,8 @@ public static class SuggestionCalculation
         if (fastTurn.VarToTarget < 0m)
         {
             // Units short of target are the negative variance times the inventory total, for
-            // example -0.05 with 200 units gives 10. A zero total makes the division throw.
-            decimal num2 = 1m / calculator.SumOfDealerInventoryTotal;
+            // example -0.05 with 200 units gives 10. A zero total gives none.
+            decimal num2 = calculator.SumOfDealerInventoryTotal == 0 ? decimal.Zero : 1m / calculator.SumOfDealerInventoryTotal;
             if (num2 == decimal.Zero)
             {
                 num = 0m;
@@ -85,7 +85,7 @@ public static class SuggestionCalculation
         var varToTarget = calculator.CalculateVarToTarget_Internal(fastTurn, sumOfDealerInventoryTotal, fastTurn.DealerInventoryTotal - (ExcludeProposed ? fastTurn.Proposed : 0));
         if (varToTarget < 0m)
         {
-            decimal num2 = 1m / sumOfDealerInventoryTotal ;
+            decimal num2 = sumOfDealerInventoryTotal == 0 ? decimal.Zero : 1m / sumOfDealerInventoryTotal;
             
             if (num2 == decimal.Zero)
             {
@@ -118,8 +118,9 @@ public static class SuggestionCalculation
         }
 
         // Mix is measured against the inventory total after all suggested units are added, so the
-        // denominator stays fixed across iterations.
-        var sumOfDealerInventoryTotal = calculator.SumOfDealerInventoryTotal + SuggestionCount;
+        // denominator stays fixed across iterations. Proposed units left out of the rows are left
+        // out of it too.
+        var sumOfDealerInventoryTotal = calculator.SumOfDealerInventoryTotal - (ExcludeProposed ? calculator.SumOfProposed : 0) + SuggestionCount;
         for (var num = 1; num <= SuggestionCount; num++)
         {
             stringBuilder.AppendLine($"Itt:{num}");

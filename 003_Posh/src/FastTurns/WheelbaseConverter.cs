@@ -67,17 +67,17 @@ public class FastTurnAggregator
 	/// </summary>
 	public void PerformCalculations()
 	{
-		_totalsFastTurn.DealerSalesTotal = _children.Sum(x => x.DealerSalesTotal);
+		_totalsFastTurn.DealerSalesTotal = (short)_children.Sum(x => x.DealerSalesTotal);
 		_totalsFastTurn.Modifyer = _children.Sum(x => x.Modifyer);
-		_totalsFastTurn.DealerSalesAdjustment = _children.Sum(x => x.DealerSalesAdjustment);
-		_totalsFastTurn.DealerInventoryAdjustment = _children.Sum(x => x.DealerInventoryAdjustment);
-		_totalsFastTurn.DealerInventoryVolume = _children.Sum(x => x.DealerInventoryVolume);
-		_totalsFastTurn.DealerInventoryScheduled = _children.Sum(x => x.DealerInventoryScheduled);
-		_totalsFastTurn.DealerInventoryInTransit = _children.Sum(x => x.DealerInventoryInTransit);
-		_totalsFastTurn.MarketAreaSalesAdjustment = _children.Sum(x => x.MarketAreaSalesAdjustment);
-		_totalsFastTurn.MarketAreaInventoryAdjustment = _children.Sum(x => x.MarketAreaInventoryAdjustment);
-		_totalsFastTurn.RegionSalesAdjustment = _children.Sum(x => x.RegionSalesAdjustment);
-		_totalsFastTurn.RegionInventoryAdjustment = _children.Sum(x => x.RegionInventoryAdjustment);
+		_totalsFastTurn.DealerSalesAdjustment = (short)_children.Sum(x => x.DealerSalesAdjustment);
+		_totalsFastTurn.DealerInventoryAdjustment = (short)_children.Sum(x => x.DealerInventoryAdjustment);
+		_totalsFastTurn.DealerInventoryVolume = (short)_children.Sum(x => x.DealerInventoryVolume);
+		_totalsFastTurn.DealerInventoryScheduled = (short)_children.Sum(x => x.DealerInventoryScheduled);
+		_totalsFastTurn.DealerInventoryInTransit = (short)_children.Sum(x => x.DealerInventoryInTransit);
+		_totalsFastTurn.MarketAreaSalesAdjustment = (short)_children.Sum(x => x.MarketAreaSalesAdjustment);
+		_totalsFastTurn.MarketAreaInventoryAdjustment = (short)_children.Sum(x => x.MarketAreaInventoryAdjustment);
+		_totalsFastTurn.RegionSalesAdjustment = (short)_children.Sum(x => x.RegionSalesAdjustment);
+		_totalsFastTurn.RegionInventoryAdjustment = (short)_children.Sum(x => x.RegionInventoryAdjustment);
 		int proposed = _children.Sum(x => x.Proposed);
 		_totalsFastTurn.Proposed = proposed;
 		_totalsFastTurn.Calculator.UpdateTotalsAndCalculate();

@@ -24,6 +24,18 @@ public class LocalDb : PoshDbContext
 
     public async Task<string[]> GetCustomColorsAsync() => (await CustomColors.AsNoTracking().IfMissing(this)).Select(x => x.ColorCode).ToArray();
 
+    public async Task<FastTurnEntity[]> GetFastTurnsAsync(IDealerVehicle v, string period) =>
+        await FastTurns.AsNoTracking().Where(x => x.DealerID == v.DealerID && x.VehicleName == v.VehicleName && x.Period == period).IfMissing(this);
+
+    public async Task<FastTurnProgress?> GetFastTurnProgressAsync(IDealerVehicle v) =>
+        (await FastTurnProgress.AsNoTracking().Where(x => x.DealerCode == v.DealerCode && x.VehicleName == v.VehicleName).IfMissing(this)).FirstOrDefault();
+
+    public async Task<FastTurnCalculatorOptionPriority?> GetFastTurnOptionPriorityAsync(IDealerVehicle v) =>
+        (await FastTurnCalculatorOptionPriorities.AsNoTracking().Where(x => x.VehicleName == v.VehicleName).IfMissing(this)).FirstOrDefault();
+
+    public async Task<FastTurnCutomTotalsMapping[]> GetFastTurnCustomTotalsMappingsAsync(IDealerVehicle v, string period) =>
+        await FastTurnCutomTotalsMappings.AsNoTracking().Where(x => x.DealerID == v.DealerID && x.VehicleName == v.VehicleName && x.Period == period).IfMissing(this);
+
     public async Task<VINDetailRecord[]> GetVinDetailsAsync(IDealerVehicle v) =>
         await VINDetails.AsNoTracking().Where(x => x.DealerID == v.DealerID && x.Vehicle == v.VehicleName).IfMissing(this);
 
