@@ -9,7 +9,6 @@ using Posh.Core.Entities;
 using Posh.Core;
 
 using Serilog;
-using Posh.Common;
 
 namespace Posh.Orders
 {
