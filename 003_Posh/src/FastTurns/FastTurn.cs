@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 using FastTurns.Shared;
 using Newtonsoft.Json;
 using Posh.Data;
+using Posh.FastTurns.Services;
 
 namespace Posh.FastTurns;
 
@@ -10,7 +11,7 @@ namespace Posh.FastTurns;
 /// A loaded fast-turn row. Its inventory totals add the units scheduled, adjusted and proposed to
 /// the stored stock and in-transit units.
 /// </summary>
-public class FastTurn : FastTurnEntity, IFastTurn
+public class FastTurn : FastTurnEntity, IFastTurn, IFastTurnMutableItem
 {
     private int proposed;
     private int suggested;
