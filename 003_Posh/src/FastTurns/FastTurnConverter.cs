@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Posh.App.Core;
 using Posh.Core;
 using Posh.Data;
 
@@ -19,7 +20,10 @@ public static class FastTurnConverter
         JsonConvert.DeserializeObject<FastTurn[]>(JsonConvert.SerializeObject(rows))!;
 
     public static IEnumerable<FastTurnAdjustment> CreateAdjustments(this IEnumerable<EntryValue[]> orders) =>
-        orders.Select(x => new FastTurnAdjustment(x.ChangeWheelbaseCategoryToOptions()));
+        orders.Select(x => new FastTurnAdjustment(x));
+
+    public static IEnumerable<FastTurnAdjustment> CreateAdjustments(this IEnumerable<EntryValueCollection> orders) =>
+        orders.Select(x => x.EntryValues.ToArray()).CreateAdjustments();
 }
 
 /// <summary>
@@ -31,6 +35,7 @@ public class FastTurnAdjustment
 
     public FastTurnAdjustment(IReadOnlyList<EntryValue> entries)
     {
+        entries = entries.ChangeWheelbaseCategoryToOptions();
         values = entries.ToLookup(x => x.PropertyName, x => x.Value);
         Units = entries.Any(x => x.ChangeState.HasFlag(EntryState.Deleted)) ? -1 : 1;
     }

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Posh.App.Core;
 using Posh.Core;
 using Posh.Data;
 using Posh.FastTurns;
@@ -196,22 +197,24 @@ public class FastTurnTests : IDisposable
     }
 
     [Fact]
-    public async Task Units_of_an_order_added_and_removed_change_the_rows_it_falls_in()
+    public async Task An_orders_units_go_to_the_rows_it_falls_in_until_it_changes_or_is_removed()
     {
         dbs.AddToRemote(Body("A"), Body("B"));
         var cache = await loader.LoadFastTurnData("Current");
-        var b = Find(cache, "B");
-        EntryValue[] Order(EntryState state) => new[] { new EntryValue("Body", "B", state), new EntryValue("Pep", "101A", state) };
+        IFastTurn a = Find(cache, "A"), b = Find(cache, "B");
+        EntryValueCollection Order(string id, string body, EntryState state) =>
+            new() { GarlavexOrderRefId = id, EntryValues = new[] { new EntryValue("Body", body, state), new EntryValue("Pep", "101A", state) } };
 
-        foreach (var adjustment in new[] { Order(EntryState.InUse), Order(EntryState.InUse) }.CreateAdjustments())
-            cache.UpdateFastTurnProperty(adjustment, "Proposed");
-
-        Assert.Equal(2, b.Proposed);
+        cache.CreateAdjustmentsAndUpdateFastTurns(new[] { Order("1", "B", EntryState.InUse), Order("2", "B", EntryState.InUse) }, "Proposed");
+        Assert.Equal((0, 2), (a.Proposed, b.Proposed));
         Assert.Equal(4m / 12m, b.DealerInventoryMix);
 
-        cache.UpdateFastTurnProperty(new[] { Order(EntryState.Removed) }.CreateAdjustments().Single(), "Proposed");
-        Assert.Equal(1, b.Proposed);
-        Assert.Equal(0, Find(cache, "A").Proposed);
+        cache.CreateAdjustmentsAndUpdateFastTurns(new[] { Order("1", "A", EntryState.Modified) }, "Proposed");
+        Assert.Equal((1, 1), (a.Proposed, b.Proposed));
+
+        cache.CreateAdjustmentsAndUpdateFastTurns(new[] { Order("2", "B", EntryState.Removed) }, "Proposed");
+        Assert.Equal((1, 0), (a.Proposed, b.Proposed));
+        Assert.Equal(2m / 11m, b.DealerInventoryMix);
     }
 
     [Fact]
