@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Posh.App.Core;
+using Posh.App.Views;
 using Posh.Core;
 using Posh.Data;
 using Posh.FastTurns;
@@ -156,14 +157,16 @@ public class FastTurnTests : IDisposable
     }
 
     [Fact]
-    public async Task A_changed_input_changes_the_result_when_recalculated()
+    public async Task A_changed_input_on_the_inputs_screen_changes_the_result()
     {
         dbs.AddToRemote(Body("A"), Body("B"));
         var cache = await loader.LoadFastTurnData("Current");
         var a = Find(cache, "A");
 
-        InputsCollection.Inputs.SummaryInputs.DemandScoreDealerSalesMixMaxContribution = .8m;
-        ((PoshFastTurnCalculator)a.Calculator).RecalculateUsing(cache.AllFastTurns);
+        // The inputs screen stores the value, then asks the views to recalculate.
+        var options = new FastTurnOptions();
+        options.FastTurnCalculationsChanged += (_, _) => ((PoshFastTurnCalculator)a.Calculator).RecalculateUsing(cache.AllFastTurns);
+        new InputsViewModel(options).DemandScoreDealerSalesMaxContribution = .8m;
 
         // .8 * .75 + .2 * .5
         Assert.Equal(.7m, a.DemandScore);
