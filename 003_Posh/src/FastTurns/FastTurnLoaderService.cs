@@ -6,7 +6,7 @@ namespace Posh.FastTurns;
 
 /// <summary>
 /// Loads the active dealer vehicle's fast-turn rows of a period from the local database and hands
-/// them out calculated, each time as new rows. What was read is kept per period until Clear.
+/// them out calculated, each time as new rows. What was read is kept until Clear.
 /// </summary>
 public class FastTurnLoaderService
 {
@@ -28,11 +28,13 @@ public class FastTurnLoaderService
 
     public async Task<FastTurnCache> LoadFastTurnData(string period)
     {
+        var vehicle = AppSettings.State.ActiveDealerVehicle;
+        var key = $"{vehicle.DealerID}|{vehicle.VehicleName}|{period}";
         Task<(FastTurnEntity[] Rows, ReportDetails ReportInfo)>? read;
         lock (loaded)
         {
-            if (!loaded.TryGetValue(period, out read))
-                loaded[period] = read = ReadAsync(AppSettings.State.ActiveDealerVehicle, period);
+            if (!loaded.TryGetValue(key, out read))
+                loaded[key] = read = ReadAsync(vehicle, period);
         }
         var (rows, reportInfo) = await read;
         var fastTurns = rows.ToFastTurns();
