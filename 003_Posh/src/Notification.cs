@@ -1,4 +1,3 @@
-using Posh.Core.Base;
 using System.Collections.Generic;
 
 namespace Posh;

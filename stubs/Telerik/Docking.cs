@@ -1,11 +1,14 @@
 // Stand-in for Telerik UI for WPF (not served by any registry): RadDocking and namespace
 // Telerik.Windows.Controls.Docking, with the members Posh calls. The docking shows its panes as
-// tabs of one pane group (WPF's TabControl); it has no floating, dragging or layout files of its own.
+// tabs of one pane group (WPF's TabControl); it has no floating or dragging, and its layout file is
+// the panes' order.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using System.Xml.Linq;
 using Telerik.Windows.Controls.Docking;
 
 namespace Telerik.Windows.Controls
@@ -52,6 +55,30 @@ namespace Telerik.Windows.Controls
         public event EventHandler<StateChangeEventArgs> PreviewClose;
         public event EventHandler<StateChangeEventArgs> Close;
         public event EventHandler<ActivePangeChangedEventArgs> ActivePaneChanged;
+
+        /// <summary>Writes the layout: the panes in their order, each by its serialization tag.</summary>
+        public void SaveLayout(Stream destination) =>
+            new XElement("RadDocking", _splitItems.OfType<RadSplitContainer>()
+                    .SelectMany(s => s.Items.OfType<RadPaneGroup>())
+                    .SelectMany(g => g.Items.OfType<RadPane>())
+                    .Select(p => new XElement("RadPane", new XAttribute("SerializationTag", GetSerializationTag(p) ?? ""))))
+                .Save(destination);
+
+        /// <summary>Reads a layout: asks for each saved pane through CustomElementLoading and places
+        /// the panes handed in, in the saved order.</summary>
+        public void LoadLayout(Stream source)
+        {
+            foreach (var element in XElement.Load(source).Elements("RadPane"))
+            {
+                var args = new LayoutSerializationCustomLoadingEventArgs((string)element.Attribute("SerializationTag"), null);
+                CustomElementLoading?.Invoke(this, args);
+                if (!args.Cancel && args.AffectedElement is RadPane pane)
+                {
+                    pane.RemoveFromParent();
+                    DefaultGroup().Items.Add(pane);
+                }
+            }
+        }
 
         /// <summary>The pane group new panes go to, made (in a split container) on first use.</summary>
         internal RadPaneGroup DefaultGroup()

@@ -58,6 +58,16 @@ public partial class AppSettings : ObservableObject
 	/// </summary>
 	public string RemoteDataSource { get; set; } = "127.0.0.1,3413";
 
+	/// <summary>
+	/// The update host, which answers "latest" with the newest version and its download.
+	/// </summary>
+	public string UpdateUrl { get; set; } = "https://updates.example/posh/";
+
+	/// <summary>
+	/// The WBDO portal, whose vehicle pages the toolbar opens and the wholesale commitments go to.
+	/// </summary>
+	public string WbdoUrl { get; set; } = "https://wbdo.example/";
+
 	public int[] PreferredDealerIDs { get; set; } = Array.Empty<int>();
 	public string[] PreferredVehicles { get; set; } = Array.Empty<string>();
 

@@ -67,7 +67,7 @@ namespace Posh.App.ViewModels
             // that arrive while waiting are mirrored in, and the active dealer is chosen only once
             // the events stop.
             if (this.Dealers.Count == 0)
-                AppSettings.State.Dealers.WaitForEventsToStop(SetActiveDealer);
+                AppSettings.State.Dealers.WaitForEventsToStop(SetActiveDealer, autoDispose: true);
             else
                 SetActiveDealer();
 

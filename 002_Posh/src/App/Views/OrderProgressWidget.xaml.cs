@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace Posh.App.Views;
+
+public partial class OrderProgressWidget : UserControl
+{
+    public OrderProgressWidget()
+    {
+        InitializeComponent();
+    }
+}
