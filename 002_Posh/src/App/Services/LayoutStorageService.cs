@@ -16,7 +16,14 @@ public class LayoutStorageService
     private readonly ILogger log = Logging.ForContext(nameof(LayoutStorageService));
     private readonly IRegionManager _regionManager;
 
-    public LayoutStorageService(IRegionManager regionManager) => _regionManager = regionManager;
+    /// <summary>
+    /// Makes the layout folder, which the layouts dialog lists.
+    /// </summary>
+    public LayoutStorageService(IRegionManager regionManager)
+    {
+        _regionManager = regionManager;
+        Directory.CreateDirectory(LayoutDirectory);
+    }
 
     /// <summary>
     /// The shell's docking, set by the shell when it is built.
@@ -25,9 +32,7 @@ public class LayoutStorageService
 
     public string LayoutDirectory => Path.Combine(AppSettings.ApplicationDataDirectory, "layout");
 
-    public string[] LayoutNames => Directory.Exists(LayoutDirectory)
-        ? Directory.GetDirectories(LayoutDirectory).Select(Path.GetFileName).ToArray()
-        : Array.Empty<string>();
+    public string[] LayoutNames => Directory.GetDirectories(LayoutDirectory).Select(Path.GetFileName).ToArray();
 
     /// <summary>
     /// Saves the layout under the name, which becomes the one in use; null saves the one in use.
