@@ -3,6 +3,7 @@ using Posh.Data;
 using Posh.FastTurns;
 using Serilog;
 using System.Collections.Generic;
+using FastTurnInputs = FastTurns.Shared.FastTurnInputs;
 
 namespace Posh.Vin
 {
@@ -10,7 +11,7 @@ namespace Posh.Vin
     /// Per-feature summary calculator: totals come only from visible VIN entries, and each
     /// feature's mix is its share of those totals.
     /// </summary>
-    class VinCalculator : PoshFastTurnCalculator
+    public class VinCalculator : PoshFastTurnCalculator
     {
         private List<VinFeatureAsAFastTurn> _allFastTurns = new List<VinFeatureAsAFastTurn>();
         private List<VinFastTurnEntry> vinEntries = new List<VinFastTurnEntry>();

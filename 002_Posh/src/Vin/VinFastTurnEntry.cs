@@ -6,7 +6,7 @@ namespace Posh.Vin {
     /// Identity is the VIN alone, compared ordinally, so a set keeps one entry per VIN whatever its
     /// counts are.
     /// </summary>
-    class VinFastTurnEntry : IEquatable<VinFastTurnEntry>, IEquatable<string> {
+    public class VinFastTurnEntry : IEquatable<VinFastTurnEntry>, IEquatable<string> {
         public readonly string Vin;
         public readonly string Status;
         public readonly short DealerSalesTotal;

@@ -9,7 +9,7 @@ namespace Posh.Vin
     /// <summary>
     /// One summary row for a single feature code, built from the VIN entries that carry that code.
     /// </summary>
-    class VinFeatureAsAFastTurn : FastTurn
+    public class VinFeatureAsAFastTurn : FastTurn
     {
         /// <summary>
         /// Average days on lot is the summed days divided by the count, with integer division.

@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.EntityFrameworkCore;
 using Posh.Core;
 using Posh.Core.Entities;
-using Posh.Core.Serializers;
 using Posh.Data;
 using Posh.Messages;
 using Posh.Shared;

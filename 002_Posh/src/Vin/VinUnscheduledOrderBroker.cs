@@ -2,7 +2,6 @@ using System.Diagnostics;
 using CommunityToolkit.Mvvm.Messaging;
 using Posh.App.Core;
 using Posh.Core;
-using Posh.Core.Serializers;
 using Posh.Data;
 using Posh.Messages;
 using Posh.Shared;

@@ -15,7 +15,7 @@ public class VinConverter
     /// Value, so a set of these holds one entry per code, and a lookup by code returns whichever
     /// property added it first.
     /// </summary>
-    readonly struct TemplateValueMap
+    public readonly struct TemplateValueMap
     {
         public readonly string PropertyName;
         public readonly string Value;
