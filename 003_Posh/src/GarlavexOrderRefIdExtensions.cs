@@ -14,5 +14,24 @@ public static class GarlavexOrderRefIdExtensions
                || Same(order.GarlavexOrderRefId, other.TmpGarlavexOrderRefId)
                || Same(order.TmpGarlavexOrderRefId, other.GarlavexOrderRefId));
 
+    /// <summary>
+    /// The first item that Matches the order.
+    /// </summary>
+    public static bool TryFindMatch<T>(this IEnumerable<T> items, IGarlavexOrderRefId order, out T match)
+        where T : IGarlavexOrderRefId
+    {
+        foreach (var item in items)
+        {
+            if (item.Matches(order))
+            {
+                match = item;
+                return true;
+            }
+        }
+
+        match = default;
+        return false;
+    }
+
     private static bool Same(string id, string other) => id is not null && id == other;
 }

@@ -97,4 +97,20 @@ namespace Posh
         Wbdo = WbdoOrders,
         Ev = EV
     }
+
+    /// <summary>
+    /// Which orders a load asks for; sent to the order API as its number. Regular and Order are the
+    /// other version's names: together they ask for the scheduled and locked orders.
+    /// </summary>
+    [Flags]
+    public enum OrderScopes
+    {
+        None = 0,
+        Unscheduled = 1,
+        Scheduled = 2,
+        Locked = 4,
+        Ownership = 8,
+        Regular = Scheduled,
+        Order = Locked
+    }
 }
