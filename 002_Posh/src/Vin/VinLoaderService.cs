@@ -244,7 +244,7 @@ public class VinLoaderService : IDestructible
     }
 
 
-    internal async Task<VINDetail[]> LoadVinlessDetails(IDealerVehicle v, VinConverter converter)
+    public async Task<VINDetail[]> LoadVinlessDetails(IDealerVehicle v, VinConverter converter)
     {
         // A null reply yields an empty array. Each order becomes an entity row seeded from the
         // vehicle.
