@@ -41,21 +41,24 @@ public class VinTests : IDisposable
         new() { VIN = vin, Status = status, Body = body, DaysOnLotNumber = daysOnLot, Paint = paint };
 
     [Fact]
-    public async Task The_vehicles_VIN_details_become_rows_and_its_status_gives_the_report_date()
+    public async Task The_vehicles_VIN_details_become_rows_with_the_report_date_of_their_status_and_its_order_guides()
     {
         var a = Record("A", "Stock", 2024);
         a.DaysOnLot = "12";
         a.Powertrain = "99P|10A";
         dbs.AddToRemote(a, Record("B", "Sold"), Record("C", "Stock", dealerId: 2),
-            new VINDetailStatus { DealerID = 1, DealerCode = "F12345", VehicleName = "F-150", ReportDate = new DateTime(2026, 1, 5) });
+            new VINDetailStatus { DealerID = 1, DealerCode = "F12345", VehicleName = "F-150", ReportDate = new DateTime(2026, 1, 5) },
+            new VinCustomOrderGuide { VehicleName = "F-150", ConcepCode = "W1E", Sort = "1" }, new VinCustomOrderGuide { VehicleName = "F-250", ConcepCode = "W2B" });
 
         var rows = (await loader.LoadVinDetails(Vehicle)).OrderBy(x => x.VIN).ToArray();
         var status = await loader.LoadVinStatus(Vehicle);
+        var guides = await loader.LoadVinCustomOrderGuides(Vehicle);
 
         Assert.Equal(new[] { "A", "B" }, rows.Select(x => x.VIN));
         Assert.Equal(("Stock", 12, "99P", 2024, "W1E", "x"), (rows[0].Status, rows[0].DaysOnLotNumber, rows[0].Powertrain, rows[0].ModelYear, rows[0].Body, rows[0].Available));
         Assert.Equal(("Sold", (int?)null, 2025), (rows[1].Status, rows[1].DaysOnLotNumber, rows[1].ModelYear));
         Assert.Equal((new DateTime(2026, 1, 5), "F12345"), (status.ReportDate, status.Dealer));
+        Assert.Equal("W1E", Assert.Single(guides).ConcepCode);
         Assert.Empty(await loader.LoadVinDetails(DealerVehicle.Default));
     }
 
