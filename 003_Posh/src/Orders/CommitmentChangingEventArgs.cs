@@ -2,6 +2,8 @@ using System;
 
 namespace Posh.Orders
 {
+    public delegate void CommitmentChangingEventHandler(object sender, CommitmentChangingEventArgs e);
+
     public class CommitmentChangingEventArgs : EventArgs
     {
         public int OldValue { get; init; }

@@ -74,7 +74,7 @@ public static class WholesaleDemandCalculator
         // Fallback mixes with no matched code still count toward the total but keep a null
         // DemandCount, which the sum below treats as zero.
         commitments.Where(x => x.MatchedCode.IsNotNullOrEmpty()).ForEach(x =>
-            x.DemandCount = (int) Math.Round(x.TargetMix / totalTargetMix * 100));
+            x.DemandCount = (int) Math.Round(x.TargetMix / totalTargetMix * 100, MidpointRounding.AwayFromZero));
 
         var highest = commitments.OrderByDescending(x => x.DemandCount).First();
 

@@ -1,5 +1,3 @@
-using Posh.Orders.V2;
-
 namespace Posh.Orders;
 
 /// <summary>

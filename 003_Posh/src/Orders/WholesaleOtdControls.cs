@@ -1,6 +1,5 @@
 using System;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Posh.Entities;
 
 namespace Posh.Orders
 {

@@ -1,4 +1,3 @@
-using Posh.Orders.V2;
 using Newtonsoft.Json;
 
 namespace Posh.Orders;
