@@ -107,7 +107,7 @@ public static class ConfigureServices
         containerRegistry.RegisterForNavigation<ShellView>();
         containerRegistry.RegisterForNavigation<FastTurnView, FastTurnViewModel>("FastTurnView");
         containerRegistry.RegisterForNavigation<FastTurnTotalsView, FastTurnTotalsViewModel>("FastTurnTotalsView");
-        containerRegistry.RegisterForNavigation<FastTurnCalculationsView, FastTurnCalculationsViewModel>("FastTurnCalculationsView");
+        containerRegistry.RegisterForNavigation<FastTurnCalculationsView, InputsViewModel>("FastTurnCalculationsView");
         
         ViewModelLocationProvider.Register<OrderProgressWidget, OrderProgressWidgetViewModel>();
         

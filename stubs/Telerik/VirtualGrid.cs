@@ -171,6 +171,9 @@ namespace Telerik.Windows.Controls.VirtualGrid
         protected internal virtual void OnCellValueNeeded(CellValueEventArgs e) =>
             e.Value = (ItemProperties[e.ColumnIndex].Descriptor as System.Reflection.PropertyInfo)?.GetValue(Source.GetItemAt(e.RowIndex));
 
+        /// <summary>The value a cell's editor starts with, asked for when an edit of the cell begins.</summary>
+        protected internal virtual void OnEditCellValueNeeded(CellValueEventArgs e) => OnCellValueNeeded(e);
+
         protected internal virtual void DataMemberNeeded(DataMemberEventArgs e) { }
 
         protected internal virtual void OnCellEditEnded(CellEditEndedEventArgs e) { }

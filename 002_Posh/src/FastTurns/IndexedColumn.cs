@@ -5,8 +5,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using Posh.Core;
-using Posh.Core.Extensions;
-using Posh.Shared.Models;
 
 public record IndexedColumn : IIndexedColumn
 {

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging.Messages;
 using CommunityToolkit.Mvvm.Messaging;
 using Posh.App.Core;
-using Posh.App.Core.Events;
 using Posh.Core;
 using Posh.Core.Entities;
 using Posh.Data;

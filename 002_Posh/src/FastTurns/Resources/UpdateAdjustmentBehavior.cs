@@ -118,6 +118,7 @@ public class UpdateAdjustmentBehavior : Behavior<RadVirtualGrid> {
             } else {
                 log.Warning("Can't Update Cell, '{value}' is not an integer", newValue);
             }
+            fastTurn.Calculator?.UpdateTotalsAndCalculate();
         }
 
         // The event is marked handled even if the row or column lookup failed, so the grid does
