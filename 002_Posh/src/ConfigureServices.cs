@@ -190,6 +190,8 @@ public static class ConfigureServices
     {
         return new Net.Http.SocketsHttpHandler
         {
+            // The order API client asks for compressed answers (PrecisionHttpClient).
+            AutomaticDecompression = Net.DecompressionMethods.All,
             ConnectCallback = async (context, cancellationToken) =>
             {
                 // Use DNS to look up the IP addresses of the target host:

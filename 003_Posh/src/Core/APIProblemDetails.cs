@@ -39,4 +39,9 @@ public class APIProblemDetails : INotification
 		if (message != null) Messages.Add(message);
 		return this;
 	}
+
+	/// <summary>
+	/// Ends the messages with what to do when the problem stays.
+	/// </summary>
+	public APIProblemDetails AddGenericMessage() => AddMessage("the same problem again, send this message to Slack.");
 }

@@ -26,6 +26,7 @@ public class APIProblemDetailsConverter : JsonConverter
 		{
 			Title = "BelvoVex.io",
 			Header = jsonObject.GetStringValue("title"),
+			Type = jsonObject.GetStringValue("type"),
 			Status = (int?)jsonObject["status"],
 			MoreInfo = jsonObject.GetStringValue("moreInfo"),
 			Icon = jsonObject.GetStringValue("icon")

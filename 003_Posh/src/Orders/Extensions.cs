@@ -1,5 +1,4 @@
 using Posh.Data;
-using Posh.Entities;
 using Posh.Shared;
 using Precision.Common;
 using Serilog;

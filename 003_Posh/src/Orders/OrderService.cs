@@ -19,7 +19,7 @@ public class OrderService
 	
 	public RefreshOrdersService RefreshService { get; init; }
 	
-	internal OrderService(PrecisionHttpClient httpClient, RefreshOrdersService refreshService, IDbContextFactory dbFactory, IEntryKeyFinder keyFinder)
+	public OrderService(PrecisionHttpClient httpClient, RefreshOrdersService refreshService, IDbContextFactory dbFactory, IEntryKeyFinder keyFinder)
 	{
 		_keyFinder = keyFinder;
 		_dbFactory = dbFactory;

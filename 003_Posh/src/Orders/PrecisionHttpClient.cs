@@ -3,7 +3,6 @@ using System.Text;
 using System.Web;
 using Newtonsoft.Json;
 using Posh.Core;
-using Posh.Core.Progress;
 using Posh.Data;
 using Posh.Shared;
 using Serilog;
@@ -227,7 +226,7 @@ namespace Posh.Orders
             var stopwatch = Stopwatch.StartNew();
             var jsonDto = JsonConvert.SerializeObject(garlavexIds);
             using var content = new StringContent(jsonDto, Encoding.UTF8, "application/json");
-            var response = await client.PostAsync(url, content);
+            var response = await client.PostAsync(url, content, cancellationToken);
             var json = await response.Content.ReadAsStringAsync(cancellationToken);
             log.Verbose("Response: {json}", json);
 
@@ -443,7 +442,7 @@ namespace Posh.Orders
                         throw new ApplicationException(message);
                     }
 
-                    throw new APIProblemException(JsonConvert.DeserializeObject<APIProblemDetails>(json), "Get Wbdo orders failed");
+                    throw new APIProblemException(JsonConvert.DeserializeObject<APIProblemDetails>(json), "Get wholesale details failed");
                 }
                 
                 // The whole body is deserialized into a single WholesaleVehicleDetails.
@@ -501,10 +500,10 @@ namespace Posh.Orders
             var jsonResponse = await response.Content.ReadAsStringAsync(cancellationToken);
             if (!response.IsSuccessStatusCode)
             {
-                log.Error("Failed to save orders");
+                log.Error("Failed to refresh commitments");
                 log.Error("Response: {json}", jsonResponse);
                 var error = JsonConvert.DeserializeObject<APIProblemDetails>(jsonResponse);
-                throw new APIProblemException(error, "Failed to save orders");
+                throw new APIProblemException(error, "Failed to refresh commitments");
             }
             var data = JsonConvert.DeserializeObject<WholesaleOtdCommitment[]>(jsonResponse)!;
             log.Information("Request took {time}/ms", stopwatch.Elapsed);

@@ -126,7 +126,12 @@ public partial class RefreshOrdersService : ObservableObject
             {
                 // The poll blocks this worker thread on the HTTP result; a cancelled token ends
                 // the wait with an exception that still reaches Stop in the finally block.
-                AuditResult[] results = httpClient.GetAuditResults([.. _remainingIds], cancellationTokenSource.Token).Result; ;
+                string[] ids;
+                lock (_remainingIds)
+                {
+                    ids = [.. _remainingIds];
+                }
+                AuditResult[] results = httpClient.GetAuditResults(ids, cancellationTokenSource.Token).Result;
 
                 // Both the current and the temporary ref id of a finished order are removed, so
                 // the order leaves _remainingIds under whichever id it was registered with.
@@ -241,6 +246,11 @@ public partial class RefreshOrdersService : ObservableObject
     {
         IsRunning = false;
         cancellationTokenSource?.Cancel(false);
+        // The ids go with the count, so a stopped order is not polled again by the next round.
+        lock (_remainingIds)
+        {
+            _remainingIds.Clear();
+        }
         RemainingCount = 0;
         // A stop also puts any changed interval back to the 10 second default for the next round.
         RefreshInterval = DEFAULT_REFRESH_INTERVAL;

@@ -63,6 +63,21 @@ public class LocalDb : PoshDbContext
     public async Task<VinLotSummary[]> GetVinLotSummariesAsync(int dealerId) =>
         await VinLotSummaries.AsNoTracking().Where(x => x.DealerID == dealerId).IfMissing(this);
 
+    public async Task<PofAnchorColumn[]> GetAnchorColumnsAsync(IDealerVehicle v) =>
+        await PofAnchorColumns.AsNoTracking().Where(x => x.VehicleName == v.VehicleName).IfMissing(this);
+
+    public async Task<PofHideOrder[]> GetHideOrdersAsync(IDealerVehicle v) =>
+        await PofHideOrders.AsNoTracking().Where(x => x.VehicleName == v.VehicleName).IfMissing(this);
+
+    public async Task<Rule[]> GetRulesAsync(IDealerVehicle v) =>
+        await Rules.AsNoTracking().Where(x => x.DealerID == v.DealerID && x.VehicleName == v.VehicleName).IfMissing(this);
+
+    public async Task<Translation[]> GetTranslationsAsync(IDealerVehicle v) =>
+        await Translations.AsNoTracking().Where(x => x.VehicleKey == v.VehicleKey).IfMissing(this);
+
+    public async Task<InventoryRefraiming[]> GetInventoryRefraimingsAsync(IDealerVehicle v) =>
+        await InventoryRefraimings.AsNoTracking().Where(x => x.VehicleName == v.VehicleName && x.RegionCode == v.RegionCode).IfMissing(this);
+
     public async Task<PofOrderTemplate[]> GetOrderTemplatesAsync(IDealerVehicle v) =>
         await PofOrderTemplates.AsNoTracking().Where(x => x.DealerID == v.DealerID && x.VehicleName == v.VehicleName).IfMissing(this);
 
