@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Posh.Core;
 using Posh.Data;
@@ -65,10 +64,11 @@ public class FastTurnDataProvider : DataProvider, IFastTurnDataProvider, IResize
         return fastTurn is not null;
     }
 
+    /// <summary>
+    /// Read from the row's own type, as a border row is not of the columns' type.
+    /// </summary>
     public object GetValue(IFastTurn fastTurn, string propertyName) =>
-        ColumnCollection.TryGetColumn(propertyName, out var column) && column.PropertyInfo?.Descriptor is PropertyInfo property
-            ? property.GetValue(fastTurn)!
-            : null!;
+        fastTurn.GetType().GetProperty(propertyName)?.GetValue(fastTurn)!;
 
     public void ResetTemplate() => ParentGrid?.InvalidateMeasure();
 

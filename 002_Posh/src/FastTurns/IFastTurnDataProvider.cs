@@ -15,7 +15,7 @@ public interface IFastTurnDataProvider
     IFastTurn GetItemAt(int rowIndex);
 
     /// <summary>
-    /// The row's value of the column's property; null when no column shows the property.
+    /// The row's value of the property; null when it has no such property.
     /// </summary>
     object GetValue(IFastTurn fastTurn, string propertyName);
 }
