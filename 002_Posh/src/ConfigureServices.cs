@@ -107,7 +107,7 @@ public static class ConfigureServices
         containerRegistry.RegisterForNavigation<ShellView>();
         containerRegistry.RegisterForNavigation<FastTurnView, FastTurnViewModel>("FastTurnView");
         containerRegistry.RegisterForNavigation<FastTurnTotalsView, FastTurnTotalsViewModel>("FastTurnTotalsView");
-        containerRegistry.RegisterForNavigation<FastTurnCalculationsView, FastTurnCalculationsViewModel>("FastTurnCalculationsView");
+        containerRegistry.RegisterForNavigation<FastTurnCalculationsView, InputsViewModel>("FastTurnCalculationsView");
         
         ViewModelLocationProvider.Register<OrderProgressWidget, OrderProgressWidgetViewModel>();
         
@@ -190,6 +190,8 @@ public static class ConfigureServices
     {
         return new Net.Http.SocketsHttpHandler
         {
+            // The order API client asks for compressed answers (PrecisionHttpClient).
+            AutomaticDecompression = Net.DecompressionMethods.All,
             ConnectCallback = async (context, cancellationToken) =>
             {
                 // Use DNS to look up the IP addresses of the target host:
