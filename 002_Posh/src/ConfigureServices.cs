@@ -172,6 +172,7 @@ public static class ConfigureServices
 
         // Resolving these singletons here creates them at startup rather than on first use.
         containerProvider.Resolve<OrderService>();
+        containerProvider.Resolve<OrderStore>();
         containerProvider.Resolve<VinLoaderService>();
 
         containerProvider.Resolve<ITableSyncService>()

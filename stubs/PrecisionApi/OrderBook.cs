@@ -115,7 +115,7 @@ public sealed class OrderBook
         lock (gate)
         {
             var list = Commitments(dealerCode, vehicleName);
-            var allocations = list.Select(c => (Vehicle: Text(c.AsObject(), "wholesaleVehicleName"), Code: Text(c.AsObject(), "regAllocVlCode"))).Distinct()
+            var allocations = list.Select(c => (Vehicle: (string)c["wholesaleVehicleName"], Code: (string)c["regAllocVlCode"])).Distinct()
                 .Select(x => (JsonNode)new JsonObject { ["wholesaleVehicleName"] = x.Vehicle, ["regAllocVlCode"] = x.Code, ["allocation"] = null });
             var incoming = orders.Values.Where(o => Text(o, "DealerCode") == dealerCode && Text(o, "VehicleName") == vehicleName && IsExtraIncoming(o)).Select(AsEntityValues);
             return new JsonObject
