@@ -18,7 +18,7 @@ public class Notification : INotification
         {
             Title = title,
             Header = header,
-            Icon = icon
+            Icon = icon ?? NotificationIcons.Information
         };
 
         if (message.IsNotNullOrEmpty()) box.AddContent(message);

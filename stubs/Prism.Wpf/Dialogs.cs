@@ -82,6 +82,8 @@ namespace Prism.Services.Dialogs
             var view = (FrameworkElement)_container.Resolve(typeof(object), name);
             ViewModelLocator.AutoWire(view);
             var dialog = (IDialogAware)view.DataContext;
+            // Opened before the window binds its title to the view model, as Prism does.
+            dialog.OnDialogOpened(parameters ?? new DialogParameters());
             IDialogResult result = null;
 
             var window = new Window
@@ -113,7 +115,6 @@ namespace Prism.Services.Dialogs
                 callback?.Invoke(result ?? new DialogResult(ButtonResult.None));
             };
 
-            dialog.OnDialogOpened(parameters ?? new DialogParameters());
             window.ShowDialog();
         }
     }

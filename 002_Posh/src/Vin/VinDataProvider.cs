@@ -106,7 +106,7 @@ namespace Posh.Vin
                     // Join keeps the order of ColumnOrder, so grid column i matches
                     // ColumnOrder[i]. Properties without a column are left out. The result is
                     // cached on first access.
-                    var query = this.ColumnOrder.Join(base.ItemProperties,
+                    var query = ColumnOrder.Join(base.ItemProperties,
                                                       c => c.PropertyName,
                                                       p => p.Name,
                                                       (c, p) => p);

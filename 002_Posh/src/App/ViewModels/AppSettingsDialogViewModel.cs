@@ -14,7 +14,7 @@ namespace Posh.App.ViewModels;
 /// The settings dialog edits AppSettings.Default directly through Properties. Edits take effect as
 /// they are made and are written to disk on every close, whichever way the dialog closes.
 /// </summary>
-public class AppSettingsDialogViewModel : ObservableObject, IDialogAware
+public partial class AppSettingsDialogViewModel : ObservableObject, IDialogAware
 {
     public event Action<IDialogResult> RequestClose;
     public string Title => "Application Settings";

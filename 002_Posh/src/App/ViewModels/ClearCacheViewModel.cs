@@ -13,7 +13,7 @@ namespace Posh.App.ViewModels
     /// <summary>
     /// Deletes the chosen local tables through DeleteLocalDataService.
     /// </summary>
-    public class ClearCacheViewModel : ObservableObject, IDialogAware
+    public partial class ClearCacheViewModel : ObservableObject, IDialogAware
     {
         private readonly IRegionManager _regionManager;
         private readonly IDbContextFactory _dbContextProvider;

@@ -23,11 +23,7 @@ namespace Posh.App.ViewModels
         public LogEventLevel CurrentLogLevel
         {
             get => _loggingService.LogLevel;
-            set
-            {
-                _loggingService.LogLevel = value;
-                SetProperty(_loggingService.LogLevel, value, _loggingService, (o,v) => o.LogLevel = v);
-            }
+            set => SetProperty(_loggingService.LogLevel, value, _loggingService, (o,v) => o.LogLevel = v);
         }
 
         [RelayCommand]

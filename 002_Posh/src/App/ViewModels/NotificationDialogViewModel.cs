@@ -9,7 +9,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Newtonsoft.Json;
 using Posh.Core;
-using Posh.Model.Dialogs;
 using Posh.Shared;
 using Precision.Common;
 using Precision.Common.Slack;
@@ -86,16 +85,14 @@ public partial class NotificationDialogViewModel : ObservableObject, IDialogAwar
             var txt =
                 $"\r\n=======================  More Info    =======================\r\n{Context.MoreInfo}\r\n=============================================================\r\n\r\n=======================  Log Snipit    ======================\r\n{logText}\r\n";
             await message.SendAsFile(txt, "More_Details");
+            SlackText = "Sent";
         }
         catch (Exception e)
         {
             Log.Error("Failed to send message to slack\r\n{ErrorMessages}", e.GetErrorMessages());
             MessageBox.Show("Well that sucks. I couldn't send this to slack");
+            SlackText = "Send to Slack";
         }
-
-        // This runs after the catch as well, so the button reads "Sent" even when sending failed
-        // and the error box was shown.
-        SlackText = "Sent";
     }
 
     protected virtual void CloseDialog(string parameter)
@@ -182,13 +179,9 @@ public partial class NotificationDialogViewModel : ObservableObject, IDialogAwar
                     // Each byte becomes one char, so multi-byte UTF-8 characters come out as
                     // several wrong characters.
                     char ch = (char)buffer[i];
-                    // Newlines are counted but not kept, so the returned tail has no line breaks
-                    // between lines; a '\r' before each '\n' is still kept.
-                    if (ch == '\n')
-                    {
-                        if (++newlinesCount > lineCount) break;
-                        continue;
-                    }
+                    // Reading stops at the newline before the last lineCount lines; the others
+                    // are kept with the text.
+                    if (ch == '\n' && ++newlinesCount > lineCount) break;
 
                     // Inserting at index 0 puts the backward-read bytes back in file order.
                     content.Insert(0, ch);

@@ -59,7 +59,7 @@ namespace Posh.Vin.Resources
             if (rowIndex == -1)
             {
                 log.Debug("Clearing filters on column {columnIndex}", columnIndex);
-                filterBuilder.UpdateDistinctFilter(FilterMessageActions.NoAction, columnIndex, null);
+                filterBuilder.UpdateDistinctFilter(FilterMessageActions.Clear, columnIndex, null);
             }
             else
             {
