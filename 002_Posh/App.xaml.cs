@@ -40,6 +40,7 @@ public partial class Application : PrismApplication
         Log.Logger = new LoggerConfiguration()
             .MinimumLevel.ControlledBy(_loggingService.LoggingLevelSwitch)
             .WriteTo.File(AppSettings.LogFile, rollingInterval: RollingInterval.Day, shared: true)
+            .WriteTo.Sink(LiveLogSink.Instance)
             .CreateLogger();
         PoshSplashScreenHandler.Show();
         PoshSplashScreenHandler.UpdateStatus("Reading the settings");

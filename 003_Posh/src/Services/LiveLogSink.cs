@@ -3,7 +3,7 @@ using Serilog.Core;
 using Serilog.Events;
 using Serilog.Formatting.Display;
 
-namespace Posh.App.Core;
+namespace Posh.Services;
 
 /// <summary>
 /// The log as the log view shows it: the last lines written, and each line as it is written.
