@@ -65,10 +65,11 @@ public partial class VinListViewModel : ObservableObject, IRecipient<LoadDataMes
     {
         try
         {
-            DataProvider.Clear();
             ReportInfo = await _vinLoader.LoadVinStatus(v);
             var vins = await _vinLoader.LoadVinDetails(v);
             var vinless = await _vinLoader.LoadVinlessDetails(v, new VinConverter().WithColumnMaps(vins));
+            // Cleared only once the rows are read, so loads that overlap do not add up.
+            DataProvider.Clear();
             DataProvider.LoadData(vins.Concat(vinless).ToArray());
             // Clear dropped the grid's filters; the availability filter chosen stays in force.
             DataProvider.ToggleCustomFilter(CustomFilter);
