@@ -47,7 +47,8 @@ public static class ConfigureServices
 
         containerRegistry.RegisterSingleton<OrderService>();
 
-        containerRegistry.RegisterSingleton<OrdersViewModel>();
+        // One per orders pane (OrdersView), each showing the order screen it was opened with.
+        containerRegistry.Register<PofShellViewModel>();
         containerRegistry.Register<PrecisionHttpClient>();
         // Transient registration: every resolve builds a new HttpClient with its own IPv4-only
         // handler, so connections are not pooled across instances.

@@ -113,4 +113,22 @@ namespace Posh
         Regular = Scheduled,
         Order = Locked
     }
+
+    /// <summary>
+    /// The state of an order on the dealer's proposal; its name is the fast-turn value that
+    /// proposed orders count in.
+    /// </summary>
+    public enum DealerProposalStatus
+    {
+        Proposed
+    }
+
+    /// <summary>
+    /// The fast-turn values that orders change (NotifyFastTurnOrdersChangedMessage.FastTurnProperty
+    /// by name).
+    /// </summary>
+    public enum FastTurnProperty
+    {
+        Proposed
+    }
 }

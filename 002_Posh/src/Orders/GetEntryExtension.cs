@@ -1,4 +1,3 @@
-using Posh.Orders.WOTD;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 

@@ -19,8 +19,8 @@ namespace Posh.Data
         public bool HasMoreInfo { get => true; }
         public string Icon { get => "&#xe403;"; }
         public string Title { get; set; } = DefaultTitle;
-        public Dictionary<string, List<string>> Content { get; init; } = new Dictionary<string, List<string>>();
-        public List<string> Messages { get; init; } = new List<string>();
+        public Dictionary<string, List<string>> Content { get; set; } = new Dictionary<string, List<string>>();
+        public List<string> Messages { get; set; } = new List<string>();
 
         /// <summary>
         /// The header doubles as the exception message.

@@ -59,6 +59,12 @@ namespace Posh.Orders
 
 
         /// <summary>
+        /// A new or stashed order of the vehicle, which the order API has not created yet.
+        /// </summary>
+        public static bool CanCreateInWbdo(this PofOrderRow order, IDealerVehicle vehicle) =>
+            order.Progress is "NEW" or "STORED" && order.DealerID == vehicle.DealerID && order.VehicleName == vehicle.VehicleName;
+
+        /// <summary>
         /// Awaits the task, then appends its items to the given list.
         /// </summary>
         public static async Task AddRangeAsync<T, TCollection>(this Task<TCollection> task, List<T> addTo) where TCollection : IEnumerable<T>

@@ -135,6 +135,25 @@ public class OrderApiTests : IClassFixture<OrderApi>
     }
 
     [Fact]
+    public async Task A_rule_switched_off_in_the_rules_list_is_no_longer_checked()
+    {
+        var vehicle = Vehicle("D9", "Maverick");
+        api.Databases.AddToRemote(new Rule { RulesRuleID = 9, DealerID = 9, VehicleName = "Maverick", RuleDesc = "An F150 tows",
+                                             RunCondition = "F150", ApplyRunConditionTo = "Body", Criteria = "53A", ApplyCriteriaTo = "Options" });
+        await api.Store.LoadAsync(vehicle);
+        var order = new PofOrderRow(vehicle) { Body = "F150" };
+        api.Cache.EntityEvaluator.EvaluateOrders(order.Features);
+        Assert.False(Assert.Single(order.Features.ActiveRules).IsValid);
+
+        // The rules list shows the store's rules (not a fresh load) and switches them.
+        Assert.Single(await api.Store.GetRulesAsync(hardLoad: false)).IsEnabled = false;
+        order.ClearChangeState();
+        api.Cache.EntityEvaluator.EvaluateOrders(order.Features);
+
+        Assert.True(Assert.Single(order.Features.ActiveRules).IsValid);
+    }
+
+    [Fact]
     public async Task A_deleted_order_is_gone()
     {
         var vehicle = Vehicle("D3");

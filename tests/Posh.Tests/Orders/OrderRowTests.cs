@@ -39,6 +39,19 @@ public class OrderRowTests
         Assert.NotEqual(row.GarlavexOrderRefId, copy.GarlavexOrderRefId);
     }
 
+    [Fact]
+    public void The_order_form_creates_in_WBDO_the_new_and_stashed_orders_of_its_vehicle_only()
+    {
+        var other = new DealerVehicle { DealerID = 1, DealerCode = "F12345", VehicleKey = "K2", VehicleName = "Ranger", Year = 2025 };
+        var stashed = new PofOrderRow(Vehicle) { Progress = "STORED" };
+
+        Assert.True(new PofOrderRow(Vehicle).CanCreateInWbdo(Vehicle));
+        Assert.True(stashed.CanCreateInWbdo(Vehicle));
+        Assert.False(stashed.CanCreateInWbdo(other));
+        Assert.All(new[] { "PEND", "PASS", "*PASS*", "STOCK", "SCHED", "MOD" },
+            progress => Assert.False(new PofOrderRow(Vehicle) { Progress = progress }.CanCreateInWbdo(Vehicle)));
+    }
+
     private static FastTurn BodyRow(string body) => new()
     {
         Family = "Combined+Summary+Body", FamilySegment = "Combined+Summary", DataFormatLevel = "Summary",

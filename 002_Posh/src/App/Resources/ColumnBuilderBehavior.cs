@@ -10,7 +10,8 @@ namespace Posh.App.Resources;
 
 /// <summary>
 /// Builds the grid's columns from the order columns: one column per column detail added, bound to
-/// the row's value of that id and tagged with the detail; a cleared collection removes them.
+/// the row's value of that id, tagged with the detail and styled by its rules; a cleared
+/// collection removes them.
 /// DefaultColumnsCreated is raised after each batch of columns is added.
 /// </summary>
 public class ColumnBuilderBehavior : Behavior<RadGridView>
@@ -66,9 +67,10 @@ public class ColumnBuilderBehavior : Behavior<RadGridView>
 			AssociatedObject.Columns.Add(new GridViewDataColumn
 			{
 				UniqueName = detail.UniqueId,
-				Header = detail.UniqueId,
+				Header = detail.Header,
 				DataMemberBinding = new Binding($"[{detail.UniqueId}]"),
 				Tag = detail,
+				CellStyleSelector = RulesStyleSelector.Default,
 			});
 		}
 		DefaultColumnsCreated?.Invoke(this, EventArgs.Empty);

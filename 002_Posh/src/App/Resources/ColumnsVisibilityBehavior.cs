@@ -123,7 +123,7 @@ internal class ColumnsVisibilityBehavior : Behavior<RadGridView>
 		foreach (var column in AssociatedObject.Columns)
 		{
 			ColumnDetail orderColumn = column.Tag as ColumnDetail;
-			if (orderColumn is not null && orderColumn.PropertyName == nameof(PofOrderDetail.Options)
+			if (orderColumn is not null && orderColumn.PropertyName == nameof(PofOrderRow.Options)
 				&& orderColumn.UniqueId.IsNotNullOrEmpty())
 			{
 				column.IsVisible = DoesColumnRequireVisibility(orderColumn, orders);

@@ -22,7 +22,6 @@ using Posh.Core;
 using Posh.Data;
 using Posh.Shared;
 using Posh.App.Core;
-using Posh.App.Views.Slots;
 using Posh.Orders;
 using Posh.Messages;
 
@@ -48,7 +47,7 @@ namespace Posh.App.ViewModels
 		private IRDataRow[] refraimings;
 		#endregion
 
-		internal InventoryReframingViewModel (OrderStore store)
+		public InventoryReframingViewModel (OrderStore store)
 		{
 			log = Logging.ForContext("InventoryReframingViewModel");
 			_orderStore = store;

@@ -30,7 +30,7 @@ namespace Posh.App.ViewModels
 
 		public List<PofOrderRow> SelectedRows { get; set; } = new List<PofOrderRow>();
 
-		internal OmittedListViewModel (OrdersCollection orders)
+		public OmittedListViewModel (OrdersCollection orders)
 		{
 			RestoreMenuItemCommand = new DelegateCommand(
 				() =>

@@ -39,7 +39,7 @@ namespace Posh.App.ViewModels
 			set => SetPropertyAndNotifyOnCompletion(ref requestTask, value);
 		}
 
-		internal OrderGuideViewModel (OrderStore store)
+		public OrderGuideViewModel (OrderStore store)
 		{
 			log = Logging.ForContext(nameof(OrderGuideViewModel));
 			// Strong registration keeps this instance alive until Destroy unregisters it, so
@@ -66,7 +66,7 @@ namespace Posh.App.ViewModels
 			}
 			catch (Exception e)
 			{
-				log.Error(e, " InventoryReframingViewModel.LoadData failed.");
+				log.Error(e, " OrderGuideViewModel.LoadData failed.");
 				// Unlike the other screens, the failure is rethrown as PoshException instead of
 				// shown here, so whoever observes RequestTask receives it.
 				throw new PoshException(e, "WOPS! I Failed To Load the Order Guide", GenericMessage.Create("Order Guide"));

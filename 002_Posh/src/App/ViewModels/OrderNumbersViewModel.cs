@@ -36,7 +36,7 @@ namespace Posh.App.ViewModels
 
 		#region Public Methods
 
-		internal OrderNumbersViewModel (OrderStore store)
+		public OrderNumbersViewModel (OrderStore store)
 		{
 			log = Logging.ForContext(nameof(OrderNumbersViewModel));
 			// Strong registration holds this instance until Destroy runs; skipping Destroy keeps

@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Posh.Orders;
+using System.Windows;
 
 namespace Posh.App.ViewModels
 {
@@ -15,6 +16,10 @@ namespace Posh.App.ViewModels
         public OrderProgressWidgetViewModel(RefreshOrdersService service)
         {
             this.RefreshService = service;
+            // The counts below are the service's, so each of its changes is a change of them all.
+            service.PropertyChanged += (_, _) => OnPropertyChanged(string.Empty);
+            // Each audited batch adds its passed and failed orders to the service's counts.
+            service.Refreshing += (_, e) => Application.Current.Dispatcher.Invoke(() => service.RefreshUI(e));
         }
 
         public int PendingOrderCount

@@ -11,9 +11,7 @@ using Posh.Core;
 using Posh.Data;
 using Posh.Messages;
 using Posh.Orders;
-using Posh.PortalClients;
 using Posh.Shared;
-using Posh.ViewModels;
 using Prism.Navigation;
 using Prism.Regions;
 using Serilog;
@@ -45,7 +43,7 @@ public partial class OrderTemplatesViewModel : ObservableObject,
         set => SetPropertyAndNotifyOnCompletion(ref requestTask, value);
     }
 
-    internal OrderTemplatesViewModel(IDbContextFactory dbFactory, OrdersDataCache ordersDataCache, OrderStore orderStore)
+    public OrderTemplatesViewModel(IDbContextFactory dbFactory, OrdersDataCache ordersDataCache, OrderStore orderStore)
     {
         log = Logging.ForContext("OrderTemplatesViewModel");
 

@@ -2,19 +2,13 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Posh.App.Core;
-using Posh.App.Remote;
 using Posh.Core;
-using Posh.Core.AutoLogin;
 using Posh.Core.Entities;
 using Posh.Data;
-using Posh.Data.API;
-using Posh.Data.Background;
 using Posh.Messages;
 using Posh.Orders;
 using Posh.Shared;
 using Posh.UI.Orders.POFWindows.Views.PofWindow.Models;
-using Posh.UI.Orders.POFWindows.Views.PofWindow.Services;
-using Posh.UI.Orders.POFWindows.Views.PofWindow.Views;
 using Precision.Common;
 using Prism.Navigation;
 using Prism.Regions;
@@ -77,6 +71,11 @@ namespace Posh.App.ViewModels
 
 		private IDealerVehicle Vehicle => AppSettings.State.ActiveDealerVehicle;
 
+		/// <summary>
+		/// The vehicle whose orders the last load asked for.
+		/// </summary>
+		private IDealerVehicle loadedVehicle;
+
 		[ObservableProperty]
 		[NotifyCanExecuteChangedFor(nameof(RefreshAnchorColumnsCommand))]
 		private bool enableToolbar = false;
@@ -114,7 +113,7 @@ namespace Posh.App.ViewModels
 		[ObservableProperty]
 		public string status = string.Empty;
 
-		internal POFListViewModel(OrderService factory, OrdersCollection ordersCollection, OrdersDataCache cache, OrderStore facade)
+		public POFListViewModel(OrderService factory, OrdersCollection ordersCollection, OrdersDataCache cache, OrderStore facade)
 		{
 			log = Logging.ForContext(nameof(POFListViewModel));
 			_facade = facade;
@@ -237,7 +236,7 @@ namespace Posh.App.ViewModels
 
 			// A vehicle that is no longer the active one gets no rows, so orders of another dealer
 			// vehicle are never handed out.
-			if (Vehicle?.IsSame(AppSettings.State.ActiveDealerVehicle) == false)
+			if (loadedVehicle?.IsSame(Vehicle) == false)
 			{
 				return [];
 			}
@@ -325,6 +324,7 @@ namespace Posh.App.ViewModels
 			// The toolbar is disabled for the whole load, which also disables
 			// RefreshAnchorColumns. The finally block always re-enables it.
 			EnableToolbar = false;
+			loadedVehicle = Vehicle;
 			try
 			{
 				var anchorColumns = await _facade.GetAnchorColumns();

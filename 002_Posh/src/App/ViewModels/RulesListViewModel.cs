@@ -16,13 +16,13 @@ using Serilog;
 namespace Posh.App.ViewModels;
 
 public partial class RulesListViewModel : ObservableObject, IRecipient<LoadDataMessage>, IDestructible, INavigationAware, IRecipient<DealerVehicleChangedMessage> {
-    private readonly ILogger log = Logging.ForContext("OrderStore");
+    private readonly ILogger log = Logging.ForContext("RulesListViewModel");
 
     private readonly OrderStore _facade;
-    internal RulesListViewModel(OrderStore cache) {
+    public RulesListViewModel(OrderStore cache) {
         _facade = cache;
 
-        this.RegisterAll(WeakReferenceMessenger.Default);
+        WeakReferenceMessenger.Default.RegisterAll(this);
     }
 
     public ObservableCollection<ObservableRule> Rules { get; init; } = new ObservableCollection<ObservableRule>();
@@ -65,9 +65,12 @@ public partial class RulesListViewModel : ObservableObject, IRecipient<LoadDataM
             return;
         }
 
-        var rules = await _facade.GetRulesAsync(hardLoad: true);
+        // The rules the order store made its expectations of, so switching one switches its check.
+        var rules = await _facade.GetRulesAsync(hardLoad: false);
 
         Rules.Clear();
+        // Each rule is wrapped so that its IsEnabled can be switched from this view.
+        Rules.AddRange(rules.Select(x => new ObservableRule(x)));
         if (!RulesAreEnabled) {
             OnRulesAreEnabledChanged(RulesAreEnabled);
         }
@@ -75,9 +78,6 @@ public partial class RulesListViewModel : ObservableObject, IRecipient<LoadDataM
         if (!IrRulesAreEnabled) {
             OnIrRulesAreEnabledChanged(IrRulesAreEnabled);
         }
-
-        // Each rule is wrapped so that its IsEnabled can be switched from this view.
-        Rules.AddRange(rules.Select(x => new ObservableRule(x)));
     }
 
     partial void OnRulesAreEnabledChanged(bool value) {

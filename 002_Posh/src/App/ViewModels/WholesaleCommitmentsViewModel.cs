@@ -15,7 +15,6 @@ using Posh.Orders;
 using Posh.Shared;
 
 using Posh.App.Core;
-using Posh.Common;
 using Posh.Messages;
 
 namespace Posh.App.ViewModels

@@ -53,14 +53,14 @@ internal partial class WholesaleViewModel : ObservableObject, IDestructible, INa
         set => SetPropertyAndNotifyOnCompletion(ref requestTask, value);
     }
 
-    internal WholesaleViewModel(PrecisionHttpClient httpClient, OrdersDataCache cache, FastTurnLoaderService svc) {
+    public WholesaleViewModel(PrecisionHttpClient httpClient, OrdersDataCache cache, FastTurnLoaderService svc) {
         log.Information("View created");
 
         CommitmentsViewModel   = new WholesaleCommitmentsViewModel(cache);
         ControlsViewModel      = new WholesaleControlsViewModel();
 
         // Messages
-        this.RegisterAll(WeakReferenceMessenger.Default);
+        WeakReferenceMessenger.Default.RegisterAll(this);
 
         this.httpClient = httpClient;
 
@@ -74,7 +74,9 @@ internal partial class WholesaleViewModel : ObservableObject, IDestructible, INa
     }
 
     private async Task<WholesaleMessageResponse> RespondAsync() {
-        await RequestTask;
+        if (RequestTask is not null) {
+            await RequestTask;
+        }
         // Orders are sent with EntryState.NoState, the same form used for the dealer inventory
         // notification below.
         return new(CommitmentsViewModel.Commitments.Convert(), OrdersCollection.Select(x => new EntryValueCollection(x, EntryState.NoState)).ToArray());
@@ -130,7 +132,7 @@ internal partial class WholesaleViewModel : ObservableObject, IDestructible, INa
         catch (Exception e) {
             // Every failure is caught here, so the stored RequestTask does not end faulted on a
             // load error.
-            log.Verbose(e, " POFListViewModel.LoadData failed.");
+            log.Verbose(e, " WholesaleViewModel.LoadData failed.");
             e.ShowErrorDialog("WOPS! Wholesale Failed To Load!");
         }
     }

@@ -160,7 +160,7 @@ public class RulesHighlightBehavior : Behavior<RadGridView>
         {
             return ACTIVE;
         }
-        else if (AppSettings.State.DisabledRuleIDs.Contains(rule.RulesRuleID))
+        else if (!rule.IsEnabled)
         {
             return DISABLED;
         }
