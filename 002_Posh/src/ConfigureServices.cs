@@ -173,6 +173,8 @@ public static class ConfigureServices
 
         // Resolving these singletons here creates them at startup rather than on first use.
         containerProvider.Resolve<OrderService>();
+        // The order store loads the vehicle's columns and rules on the toolbar's LoadData.
+        containerProvider.Resolve<OrderStore>();
         containerProvider.Resolve<VinLoaderService>();
 
         containerProvider.Resolve<ITableSyncService>()
