@@ -47,7 +47,8 @@ public static class ConfigureServices
 
         containerRegistry.RegisterSingleton<OrderService>();
 
-        containerRegistry.RegisterSingleton<OrdersViewModel>();
+        // One per orders pane (OrdersView), each showing the order screen it was opened with.
+        containerRegistry.Register<PofShellViewModel>();
         containerRegistry.Register<PrecisionHttpClient>();
         // Transient registration: every resolve builds a new HttpClient with its own IPv4-only
         // handler, so connections are not pooled across instances.
@@ -172,6 +173,7 @@ public static class ConfigureServices
 
         // Resolving these singletons here creates them at startup rather than on first use.
         containerProvider.Resolve<OrderService>();
+        // The order store loads the vehicle's columns and rules on the toolbar's LoadData.
         containerProvider.Resolve<OrderStore>();
         containerProvider.Resolve<VinLoaderService>();
 
