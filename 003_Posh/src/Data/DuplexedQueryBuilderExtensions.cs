@@ -45,12 +45,12 @@ namespace Posh.Data
 
             // The sync entry decides whether the local cache is served or a remote refresh runs.
             TableSync sync = context.GetCachedTableSyncEntryUsingQuery(query);
+            results = await query.ToArrayAsync(cancellationToken);
             // when we don't know if it is really online or not we want to check firt our local cache
             if (!sync.RefreshRequired || !NetworkStatusWatcher.IsOnline)
             {
                 // Offline, the local cache is read even when a refresh is flagged, so callers
                 // still get the last saved records.
-                results = await query.ToArrayAsync(cancellationToken);
                 log.Debug("{count} {name} records returned from LocalDb", results.Length, EntityName);
                 // if the LocalDb has no records, but we are online we need to retrieve the records from the Remote Db.
                 if (results.Length == 0 && !sync.LastRequestReturnedZeroRecords)
@@ -63,8 +63,6 @@ namespace Posh.Data
                 // Locally cached rows matching the query are removed before the remote fetch, so
                 // rows gone from the remote do not stay in the cache. Remote failure after this
                 // leaves the cache empty for this query.
-                if (results.Length == 0)
-                    results = await query.ToArrayAsync(cancellationToken);
                 if (results.Length > 0)
                 {
                     // bulkdelete is  much quicker than saving 
