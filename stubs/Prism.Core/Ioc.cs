@@ -15,8 +15,6 @@ public interface IContainerRegistry
     IContainerRegistry RegisterSingleton(Type type, Func<IContainerProvider, object> factory);
     IContainerRegistry RegisterInstance(Type type, object instance);
     IContainerRegistry RegisterForNavigation(Type view, string name);
-    bool IsRegistered(Type type);
-    bool IsRegistered(Type type, string name);
 }
 
 public interface IContainerExtension : IContainerProvider, IContainerRegistry

@@ -63,8 +63,4 @@ public class UnityContainerExtension : IContainerExtension, IContainerInfo
 
     public Type GetRegistrationType(string key) =>
         Instance.Registrations.FirstOrDefault(r => r.Name == key && r.RegisteredType == typeof(object))?.MappedToType;
-
-    public bool IsRegistered(Type type) => Instance.IsRegistered(type);
-
-    public bool IsRegistered(Type type, string name) => Instance.IsRegistered(type, name);
 }
