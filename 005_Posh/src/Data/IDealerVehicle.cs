@@ -17,20 +17,15 @@ namespace Posh.Data
         int DealerID { get; }
         int Year { get; }
         bool IsCanadianStore { get; }
-        bool HasEntity { get; }
         bool IsIR { get; }
         string VehicleKey { get; }
         string VehicleName { get; }
         string DealerName { get; }
         string DealerCode { get; }
-        string Country { get; }
         string RegionCode { get; }
-        string ModelLineId { get; }
         string DivisionCode { get; }
-        SpecialtyConfig[] SpecialtyConfigurations { get; set; }
         SpecialtyConfig SelectedSpecialty { get; set; }
         bool IsSame(IDealerVehicle vehicle);
-        void AddSpecialtyConfigurations(SpecialtyConfig[] configs);
     }
 
     public static class DealerVehicleExtensions

@@ -9,6 +9,6 @@ namespace Posh.Data
         string? Header { get; }
         bool IsStandard { get; }
         IEnumerable<string> OptionCodes { get; }
-        int Index { get; set; }
+        int Index { get; }
     }
 }
