@@ -16,24 +16,21 @@ public class ExpectationTests
     private static readonly PofAnchorColumn Tow = new() { UniqueId = "Tow", IsStandard = true, Index = 20, OptionCodesString = "53A, 53B" };
 
     private readonly EntryKeyFinder finder = new();
-    private readonly EntityEvaluator evaluator = new();
-    private readonly EntityProcessor processor = new();
+    private readonly OrdersDataCache cache;
 
-    public ExpectationTests() => finder.Load(new IPofAnchorColumn[] { Tow });
-
-    private void Add(params Expectation[] expectations)
+    public ExpectationTests()
     {
-        evaluator.AddItems(expectations);
-        processor.AddItems(expectations);
+        finder.Load(new IPofAnchorColumn[] { Tow });
+        cache = new OrdersDataCache(finder);
     }
 
     private void AddRules(params Rule[] rules)
-        => Add(rules.SelectMany(new RuleToExpectationConverter(finder).ConvertFrom).ToArray());
+        => cache.AddExpectations(rules.SelectMany(new RuleToExpectationConverter(finder).ConvertFrom).ToArray());
 
     private void Check(FeaturesCollection features)
     {
-        processor.AutoUpdateOrders(features);
-        evaluator.EvaluateOrders(features);
+        cache.EntityProcessor.AutoUpdateOrders(features);
+        cache.EntityEvaluator.EvaluateOrders(features);
     }
 
     private static FeaturesCollection Order(string trim, string pep)
@@ -150,7 +147,7 @@ public class ExpectationTests
         PofOrderTemplate[] templates;
         using (var db = dbs.GetLocalContext())
             templates = await db.GetOrderTemplatesAsync(vehicle);
-        Add(TemplateToExpectationConverter.ConvertOrderTemplates(finder, templates));
+        cache.AddExpectations(TemplateToExpectationConverter.ConvertOrderTemplates(finder, templates));
         var order = Order(null, null);
         var otherBody = Order(null, null);
         otherBody.Body.CurrentValue = "F250";
