@@ -11,7 +11,7 @@ namespace Posh.App.Resources;
 /// <summary>
 /// Builds the grid's columns from the order columns: one column per column detail added, bound to
 /// the row's value of that id, tagged with the detail and styled by its rules; a cleared
-/// collection removes them.
+/// collection removes them again, the option columns; the grid's own columns stay, tagged or not.
 /// DefaultColumnsCreated is raised after each batch of columns is added.
 /// </summary>
 public class ColumnBuilderBehavior : Behavior<RadGridView>
@@ -51,7 +51,7 @@ public class ColumnBuilderBehavior : Behavior<RadGridView>
 	{
 		if (e.Clear)
 		{
-			foreach (var column in AssociatedObject.Columns.Where(c => c.Tag is IColumnDetail).ToArray())
+			foreach (var column in AssociatedObject.Columns.Where(c => c.Tag is IColumnDetail { PropertyName: nameof(PofOrderRow.Options) }).ToArray())
 				AssociatedObject.Columns.Remove(column);
 		}
 		AddColumns(e.ColumnsAdded);
