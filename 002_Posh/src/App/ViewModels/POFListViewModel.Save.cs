@@ -1,5 +1,3 @@
-using Posh.App.Core;
-using Posh.Data;
 using Posh.Orders;
 
 namespace Posh.App.ViewModels
@@ -22,14 +20,7 @@ namespace Posh.App.ViewModels
 			{
 				log.Error(ex, "POFListViewModel.SaveOrders failed.");
 				rows.UpdateSaveStatus(ex);
-				if (ex is APIProblemException apiEx)
-				{
-					apiEx.ShowNotificationDialog();
-				}
-				else
-				{
-					InsultGenerator.ShowErrorDialog(ex, "WOPS! I Failed To Save Your Orders");
-				}
+				ex.ShowNotificationDialog("WOPS! I Failed To Save Your Orders");
 			}
 		}
 	}
