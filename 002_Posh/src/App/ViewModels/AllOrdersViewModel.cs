@@ -16,7 +16,6 @@ namespace Posh.App.ViewModels;
 /// </summary>
 public partial class AllOrdersViewModel : ObservableObject, INavigationAware, IDestructible
 {
-    private readonly ILogger log = Logging.ForContext(nameof(AllOrdersViewModel));
     private readonly PrecisionHttpClient httpClient;
     private readonly RefreshOrdersService refreshService;
     private readonly OrdersCollection ordersCollection;
@@ -61,7 +60,6 @@ public partial class AllOrdersViewModel : ObservableObject, INavigationAware, ID
         }
         catch (Exception e)
         {
-            log.Error(e, "AllOrdersViewModel.LoadOrders failed.");
             InsultGenerator.ShowErrorDialog(e, "WOPS! I Failed To Get Your Orders");
         }
     }

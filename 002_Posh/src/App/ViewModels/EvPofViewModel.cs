@@ -18,13 +18,11 @@ namespace Posh.App.ViewModels;
 public partial class EvPofViewModel : ObservableObject, INavigationAware, IDestructible,
     IRecipient<LoadDataMessage>, IRecipient<DealerVehicleChangedMessage>
 {
-    private readonly ILogger log;
     private readonly OrderService orderService;
     private TaskNotifier requestTask;
 
     public EvPofViewModel(OrderService orderService)
     {
-        log = Logging.ForContext(GetType().Name);
         this.orderService = orderService;
         WeakReferenceMessenger.Default.RegisterAll(this);
     }
@@ -63,7 +61,6 @@ public partial class EvPofViewModel : ObservableObject, INavigationAware, IDestr
         }
         catch (Exception e)
         {
-            log.Error(e, "Loading the EV orders failed.");
             InsultGenerator.ShowErrorDialog(e, "WOPS! I Failed To Get Your EV Orders");
         }
     }
