@@ -158,13 +158,7 @@ namespace Prism.Regions
     {
         public IRegion Region { get; set; }
 
-        public bool IsAttached { get; private set; }
-
-        public void Attach()
-        {
-            IsAttached = true;
-            OnAttach();
-        }
+        public void Attach() => OnAttach();
 
         protected abstract void OnAttach();
     }

@@ -88,7 +88,7 @@ namespace Telerik.Windows.Controls
             var container = new RadSplitContainer();
             var group = new RadPaneGroup();
             group.SelectionChanged += (_, e) => ActivePaneChanged?.Invoke(this,
-                new ActivePangeChangedEventArgs(e.AddedItems.OfType<RadPane>().FirstOrDefault(), e.RemovedItems.OfType<RadPane>().FirstOrDefault()) { Source = this });
+                new ActivePangeChangedEventArgs(e.AddedItems.OfType<RadPane>().FirstOrDefault()) { Source = this });
             container.Items.Add(group);
             _splitItems.Add(container);
             Content = container;
@@ -158,11 +158,9 @@ namespace Telerik.Windows.Controls.Docking
         public IEnumerable<RadPane> Panes { get; } = panes;
     }
 
-    public class ActivePangeChangedEventArgs(RadPane newPane, RadPane oldPane) : RadRoutedEventArgs
+    public class ActivePangeChangedEventArgs(RadPane newPane) : RadRoutedEventArgs
     {
         public RadPane NewPane { get; } = newPane;
-
-        public RadPane OldPane { get; } = oldPane;
     }
 
     public class ElementCreatedEventArgs(DependencyObject createdElement) : EventArgs

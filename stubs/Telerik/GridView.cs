@@ -26,9 +26,6 @@ namespace Telerik.Windows.Controls.GridView
             DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(GridViewDataControl),
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
-        public static readonly DependencyProperty NewRowPositionProperty =
-            DependencyProperty.Register(nameof(NewRowPosition), typeof(GridViewNewRowPosition), typeof(GridViewDataControl));
-
         public GridViewDataControl()
         {
             Items = new DataItemCollection(this);
@@ -56,12 +53,6 @@ namespace Telerik.Windows.Controls.GridView
         {
             get => GetValue(SelectedItemProperty);
             set => SetValue(SelectedItemProperty, value);
-        }
-
-        public GridViewNewRowPosition NewRowPosition
-        {
-            get => (GridViewNewRowPosition)GetValue(NewRowPositionProperty);
-            set => SetValue(NewRowPositionProperty, value);
         }
 
         public StyleSelector RowStyleSelector { get; set; }
