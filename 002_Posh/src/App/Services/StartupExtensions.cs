@@ -113,23 +113,34 @@ public static class StartupExtensions
 
     /// <summary>
     /// Applies the theme of the settings, and sends a GlobalShortcutMessage for each key pressed
-    /// with Ctrl in any of the program's windows.
+    /// with Ctrl and each extra mouse button released in any of the program's windows.
     /// </summary>
     public static void RegisterGlobalUISettings()
     {
         AppSettings.Default.LoadTheme();
         EventManager.RegisterClassHandler(typeof(Window), UIElement.PreviewKeyDownEvent, new KeyEventHandler(OnPreviewKeyDown));
+        EventManager.RegisterClassHandler(typeof(Window), UIElement.PreviewMouseUpEvent, new MouseButtonEventHandler(OnPreviewMouseUp));
     }
 
     private static void OnPreviewKeyDown(object sender, KeyEventArgs e)
     {
         if (Keyboard.Modifiers.HasFlag(ModifierKeys.Control))
-            WeakReferenceMessenger.Default.Send(new GlobalShortcutMessage
-            {
-                Key = e.Key == Key.System ? e.SystemKey : e.Key,
-                IsCtrlDown = true,
-                IsShiftDown = Keyboard.Modifiers.HasFlag(ModifierKeys.Shift),
-                IsAltDown = Keyboard.Modifiers.HasFlag(ModifierKeys.Alt)
-            });
+            SendShortcut(e.Key == Key.System ? e.SystemKey : e.Key, MouseButton.Left);
     }
+
+    private static void OnPreviewMouseUp(object sender, MouseButtonEventArgs e)
+    {
+        if (e.ChangedButton is MouseButton.XButton1 or MouseButton.XButton2)
+            SendShortcut(Key.None, e.ChangedButton);
+    }
+
+    private static void SendShortcut(Key key, MouseButton mouseButton) =>
+        WeakReferenceMessenger.Default.Send(new GlobalShortcutMessage
+        {
+            Key = key,
+            MouseButton = mouseButton,
+            IsCtrlDown = Keyboard.Modifiers.HasFlag(ModifierKeys.Control),
+            IsShiftDown = Keyboard.Modifiers.HasFlag(ModifierKeys.Shift),
+            IsAltDown = Keyboard.Modifiers.HasFlag(ModifierKeys.Alt)
+        });
 }
